@@ -60,6 +60,14 @@ namespace MHXboxLib
             set { m_currentItem = value; }
         }
 
+        /// <summary>
+        /// The directory and file totals together.
+        /// </summary>
+        public int TotalItems
+        {
+            get { return m_totalDirectories + m_totalFiles; }
+        }
+
         #endregion
 
 

@@ -1,5 +1,4 @@
 using System.Net.Sockets;
-using MHFtp.Stream;
 namespace MHXboxLib
 {
     // Delegates used to report progress  

@@ -21,6 +21,9 @@ namespace XboxCommander
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+			// The worker's events are marshalled through this label, so its window must exist
+			// even when the worker ends before the dialog is shown.
+			IntPtr handle						= lblCurrentFile.Handle;
 		}
 
 		public string CurrentFile
@@ -142,6 +145,7 @@ namespace XboxCommander
 			deleteThread						= new MHDeleteDirectoryThread();
 			deleteThread.OnFinished				+= new Finished(this.thread_OnFinished);
 			deleteThread.OnAborted				+= new Finished(this.thread_OnAborted);
+			deleteThread.OnException			+= new Finished(this.thread_OnException);
 			deleteThread.OnDeletingDirectory	+= new DeletingDirectory(this.thread_OnDeletingDirectory);
 			deleteThread.OnDeletingFile			+= new DeletingFile(this.thread_OnDeletingDirectory);
 			deleteThread.OnStartCalculating		+= new StartCalculating(this.thread_OnStartCalculating);
@@ -159,6 +163,7 @@ namespace XboxCommander
 			deleteThread.OnStartCalculating		+= new StartCalculating(this.thread_OnStartCalculating);
 			deleteThread.OnFinishedCalculating	+= new FinishedCalculating(this.thread_OnFinishedCalculating);
 			deleteThread.OnAborted				+= new Finished(this.thread_OnAborted);
+			deleteThread.OnException			+= new Finished(this.thread_OnException);
 
 			deleteThread.DeleteDirectory(path, deleteFrom, calculateTotalItemsDelete);
 			return ShowDialog();

@@ -32,6 +32,10 @@ namespace XboxCommander
 		public frmUploadDirectoryProgress()
 		{
 			InitializeComponent();
+			// The worker's events are marshalled through these labels, so their windows must
+			// exist even when the worker ends before the dialog is shown.
+			IntPtr handle = lblCurrentItem.Handle;
+			handle = lblCurrentFile.Handle;
 		}
 		/// <summary>
 		/// Convert.ToInt32 throws OverflowException for values beyond the Int32 range.
