@@ -12,9 +12,9 @@ namespace MHXboxLib
         public uint m_timedate;
         public uint m_titleid;
         /// <summary>
-        /// Title name is a fixed 40-byte array.
+        /// Title name is a fixed array of 40 UTF-16 characters, 80 bytes.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 40)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 80)]
         public byte[] m_title_name;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         byte[] m_alt_title_id;

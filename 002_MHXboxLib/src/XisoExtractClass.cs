@@ -781,6 +781,8 @@ namespace MHXboxLib
         ////Ftp functions by sending file by file---------->>>
         private void handlingftpdata(long offset, long dtable)
         {
+            if (m_Abort)
+                return;
 
             // Counts every record visited, including skipped ones, matching handlinghdd.
             currentItemNr++;

@@ -275,7 +275,8 @@ public class XisoInfoClass
         xisoReader.BaseStream.Read(buffer, 0, buffer.Length);
         Encoding unicode = Encoding.Unicode;
         Encoding ascii = Encoding.ASCII;
-        string titleName = unicode.GetString(certificate.m_title_name);
+        // A title shorter than the field ends at its first null character.
+        string titleName = unicode.GetString(certificate.m_title_name).Split('\0')[0];
         byte[] unicodeBytes = unicode.GetBytes(titleName);
         // Converting to ASCII turns each non-ASCII character of the title into '?'.
         byte[] asciiBytes = Encoding.Convert(unicode, ascii, unicodeBytes);
