@@ -587,6 +587,7 @@ namespace XboxCommander
             this.tbtnRightCreate.Name = "tbtnRightCreate";
             this.tbtnRightCreate.Size = new System.Drawing.Size(52, 52);
             this.tbtnRightCreate.ToolTipText = "Create";
+            this.tbtnRightCreate.Click += new System.EventHandler(this.tbtnRightCreate_Click);
             // 
             // tbtnRightUpload
             // 
@@ -1801,7 +1802,7 @@ namespace XboxCommander
             ToolStripMenuItem menuEdit = new ToolStripMenuItem("Edit");
             if (xboxSettings.Count > 0)
             {
-                menuDelete.Click += new EventHandler(menuLeftXboxDelete_Click);
+                menuDelete.Click += new EventHandler(menuRightXboxDelete_Click);
                 menuEdit.Click += new EventHandler(menuLeftXboxEdit_Click);
             }
             else
@@ -3158,7 +3159,7 @@ namespace XboxCommander
         {
             try
             {
-                string baseFull = System.IO.Path.GetFullPath(folder).TrimEnd('\\') + "\\";
+                string baseFull = System.IO.Path.GetFullPath(folder).TrimEnd('\\', System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
                 string full = System.IO.Path.GetFullPath(path);
                 return full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
             }
@@ -3655,6 +3656,17 @@ namespace XboxCommander
         private void createXISORightMenuItem_Click(object sender, EventArgs e)
         {
             CreateIso("");
+        }
+
+        private void tbtnRightCreate_Click(object sender, EventArgs e)
+        {
+            _selectedItem = lvwRight.SelectedItems[0];
+            _destinationPath = LeftPath;
+            destinationXboxSettings = GetXboxFTPSetting(leftSelectedIP);
+            destinationConnection = leftXboxConnection;
+            listViewToBeUpdated = lvwLeft;
+            imageListToBeUsed = imglLeft;
+            CreateIso(lastSelectedPathRight);
         }
 
         #endregion

@@ -10,6 +10,7 @@ namespace XboxCommander
         // Write out when the upload finished
         public Finished OnFinished = null;
         public Finished OnAborted = null;
+        public Finished OnException = null;
         // Upload using a thread
         private Thread thread = null;
 
@@ -40,7 +41,18 @@ namespace XboxCommander
             // thread; a Windows Forms handler must marshal back before touching controls.
             uploadTo.OnWritingFile += OnWritingFile;
             uploadTo.OnStartProcessItem += OnStartProcessItem;
-            uploadTo.UploadDirectory(path);
+            try
+            {
+                uploadTo.UploadDirectory(path);
+            }
+            catch (Exception)
+            {
+                uploadTo.OnWritingFile -= OnWritingFile;
+                uploadTo.OnStartProcessItem -= OnStartProcessItem;
+                if (OnException != null)
+                    OnException();
+                return;
+            }
 
             // It it was aborted, then let the viewer know
             if (uploadTo.Aborted() && OnAborted != null)

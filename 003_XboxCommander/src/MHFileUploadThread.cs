@@ -35,6 +35,9 @@ namespace XboxCommander
             uploadTo.OnWritingFile += OnWritingFile;
 
             uploadTo.UploadFile(fileName);
+            // Detached so that a later upload on the same MHXbox does not report to this
+            // viewer.
+            uploadTo.OnWritingFile -= OnWritingFile;
             
             // Raised on the worker thread once UploadFile returns without throwing.
             if (OnFinished != null)

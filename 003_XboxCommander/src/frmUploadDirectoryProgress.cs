@@ -92,6 +92,7 @@ namespace XboxCommander
 			uploadThread.OnWritingFile += new MHXboxLib.WritingFile(this.thread_OnWritingFile);
 			uploadThread.OnStartProcessItem +=new MHXboxLib.StartProcessOfItem(this.thread_OnStartProcessOfItem);
 			uploadThread.OnAborted += new Finished(this.thread_OnAborted);
+			uploadThread.OnException += new Finished(this.thread_OnException);
 			uploadThread.UploadDirectory(path, uploadTo);
 
 			return this.ShowDialog();

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using MHFileIconLib;
+using MHXboxLib.Setting;
+using XboxCommander;
+using XboxCommander.Classes;
+using Xunit;
+
+/// <summary>
+/// The program's local jobs through Form1's own methods, on a form that is built but not shown.
+/// </summary>
+public class Form1Tests
+{
+    private static object Call(Form1 form, string method, params object[] arguments)
+    {
+        return typeof(Form1).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, arguments);
+    }
+
+    private static T Field<T>(Form1 form, string name)
+    {
+        return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+    }
+
+    [Fact]
+    public void SettingsAndConnectionListAreSavedEncryptedAndReadBack()
+    {
+        string data = XboxStandIn.NewFolder();
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+        try
+        {
+            Form1 form = new Form1();
+            Call(form, "InitSettings");
+            Field<MHSettings>(form, "settings").UseBoostMode = false;
+            Field<List<XboxFTPSetting>>(form, "xboxSettings").Add(new XboxFTPSetting { ID = 1, IP = "192.168.0.7", PortNumber = 2121, UserName = "xbox", Password = "secret" });
+            Call(form, "SaveSettings");
+            Assert.DoesNotContain("192.168.0.7", Encoding.UTF8.GetString(File.ReadAllBytes(Functions.FullFtpSettingsFilePath)));
+
+            Form1 next = new Form1();
+            Call(next, "InitSettings");
+            Assert.False(Field<MHSettings>(next, "settings").UseBoostMode);
+            XboxFTPSetting setting = Assert.Single(Field<List<XboxFTPSetting>>(next, "xboxSettings"));
+            Assert.Equal((1, "192.168.0.7", 2121, "xbox", "secret"), (setting.ID, setting.IP, setting.PortNumber, setting.UserName, setting.Password));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+        }
+    }
+
+    [Fact]
+    public void AFolderListsItsFoldersAndFilesAndGoesUpAndFollowsAShortcut()
+    {
+        string folder = XboxStandIn.NewFolder();
+        string target = Directory.CreateDirectory(Path.Combine(folder, "Games")).FullName;
+        File.WriteAllBytes(Path.Combine(folder, "notes.txt"), new byte[3000]);
+        File.WriteAllBytes(Path.Combine(folder, "Games.lnk"), Shortcut(target));
+
+        Form1 form = new Form1();
+        ListView view = Field<ListView>(form, "lvwLeft");
+        Call(form, "ReadResourceFile");
+        Call(form, "BuildFileList", folder, view, Field<ImageList>(form, "imglLeft"), "");
+
+        Assert.Equal(new[] { "..", "Games", "notes.txt", "Games" }, ItemTexts(view));
+        Assert.Equal(Path.GetDirectoryName(folder), view.Items[0].Tag);
+        Assert.Equal("3 KB", view.Items[2].SubItems[1].Text);
+        Assert.True(view.Items[2].ImageIndex > 14);
+
+        IntPtr handle = view.Handle;
+        view.Items[3].Selected = true;
+        Call(form, "lvwLeft_DoubleClick", form, EventArgs.Empty);
+        Assert.Equal(target, Field<TextBox>(form, "txtLeftPath").Text);
+        Assert.Equal(new[] { ".." }, ItemTexts(view));
+    }
+
+    [Fact]
+    public void TheShellStandInGivesIcons()
+    {
+        Icon icon = FileIconGetter.GetSmallIcon("readme.txt");
+        Assert.Equal(new Size(16, 16), icon.ToBitmap().Size);
+    }
+
+    private static string[] ItemTexts(ListView view)
+    {
+        string[] texts = new string[view.Items.Count];
+        for (int i = 0; i < texts.Length; i++)
+            texts[i] = view.Items[i].Text;
+        return texts;
+    }
+
+    /// <summary>
+    /// A .lnk file whose link info holds the target as its local base path.
+    /// </summary>
+    private static byte[] Shortcut(string target)
+    {
+        byte[] path = Encoding.Default.GetBytes(target + "\0");
+        MemoryStream stream = new MemoryStream();
+        BinaryWriter writer = new BinaryWriter(stream);
+        writer.Write(0x4C);
+        writer.Write(new byte[16]);
+        writer.Write(0x2);
+        writer.Write(new byte[0x4C - 24]);
+        int headerSize = 28;
+        writer.Write(headerSize + path.Length + 1);
+        writer.Write(headerSize);
+        writer.Write(0x1);
+        writer.Write(0);
+        writer.Write(headerSize);
+        writer.Write(0);
+        writer.Write(headerSize + path.Length);
+        writer.Write(path);
+        writer.Write((byte)0);
+        return stream.ToArray();
+    }
+}
