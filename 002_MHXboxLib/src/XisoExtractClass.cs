@@ -751,7 +751,9 @@ namespace MHXboxLib
                 ndat = "D," + fullpath;
                 FileDirlist.Add(ndat);
 
-                handlingftplist(cur.sector * 0x800, cur.sector, fullpath, oldpath);
+                // Sector 0 marks an empty directory, so there is no table to walk.
+                if (cur.sector > 0)
+                    handlingftplist(cur.sector * 0x800, cur.sector, fullpath, oldpath);
 
                 fullpath = oldpath;
                 // Adds the parent again so that the receiver returns to it after the children.
@@ -857,11 +859,13 @@ namespace MHXboxLib
                     OnStartProcessItem(currentItemNr, infoClass.Nbfiles + infoClass.Nbdir, cur.size);
                 }
 
-                handlingftpdata(cur.sector * 0x800, cur.sector);
+                if (cur.sector > 0)
+                    handlingftpdata(cur.sector * 0x800, cur.sector);
 
                 // Returns to the parent so that the rtable and ltable siblings land in the right
-                // remote directory.
-                ftp.Chdir("..");
+                // remote directory; boost mode never entered it.
+                if (!FtpUsingBoostMode())
+                    ftp.Chdir("..");
 
             }
             else if (plainName && cur.fname != "")

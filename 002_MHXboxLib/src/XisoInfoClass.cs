@@ -135,6 +135,11 @@ public class XisoInfoClass
             countfileiniso(rootSector * 2048, rootSector);
             visitedEntries = null;
         }
+        else
+        {
+            // The file ends before the descriptor, so it holds no image.
+            IsAXboxIso = false;
+        }
 
         // Despite the name this holds kilobytes, while isosize holds whole megabytes: a
         // 7,340,032-byte file gives 7168 and 7.
@@ -328,7 +333,7 @@ public class XisoInfoClass
         xbeStream.Seek(sectionSize, SeekOrigin.Current);
         var sectionData = new byte[sectionSize];
         xbeStream.Read(sectionData, 0, sectionData.Length);
-        var sectionStream = new MemoryStream(sizeBytes);
+        var sectionStream = new MemoryStream();
         sectionStream.Write(sectionData, 0, sectionSize);
         sectionStream.Close();
         xbeStream.Close();
