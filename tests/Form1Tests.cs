@@ -78,6 +78,49 @@ public class Form1Tests
     }
 
     [Fact]
+    public void ExtractOffersTheGameFolderFromTheXbeOrElseTheFileName()
+    {
+        string withXbe = XisoTests.NewImage(XisoTests.NewGameFolder());
+        string homebrew = Directory.CreateDirectory(Path.Combine(XboxStandIn.NewFolder(), "Homebrew")).FullName;
+        File.WriteAllText(Path.Combine(homebrew, "readme.txt"), "no executable");
+        string withoutXbe = Path.Combine(XboxStandIn.NewFolder(), "Homebrew.iso");
+        new MHXboxLib.XisoCreateClass().CreateXiso(withoutXbe, homebrew);
+
+        Assert.Equal(XisoTests.Title.Replace(':', ' '), OfferedFolderName(withXbe, "1"));
+        Assert.Equal("game", OfferedFolderName(withXbe, "0"));
+        Assert.Equal("Homebrew", OfferedFolderName(withoutXbe, "1"));
+    }
+
+    /// <summary>
+    /// The name that Form1.ExtractIso offers in its input box, which is then cancelled.
+    /// </summary>
+    private static string OfferedFolderName(string iso, string getXbe)
+    {
+        Form1 form = new Form1();
+        typeof(Form1).GetField("settings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new MHSettings { GetXbe = getXbe });
+        typeof(Form1).GetField("_selectedItem", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new ListViewItem { Tag = iso });
+        typeof(Form1).GetField("_destinationPath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, XboxStandIn.NewFolder());
+        string offered = null;
+        Timer timer = new Timer { Interval = 50 };
+        timer.Tick += delegate
+        {
+            foreach (Form open in Application.OpenForms)
+            {
+                if (open is frmInput input)
+                {
+                    timer.Stop();
+                    offered = input.Input;
+                    input.DialogResult = DialogResult.Cancel;
+                    break;
+                }
+            }
+        };
+        timer.Start();
+        Call(form, "ExtractIso", "");
+        return offered;
+    }
+
+    [Fact]
     public void TheShellStandInGivesIcons()
     {
         Icon icon = FileIconGetter.GetSmallIcon("readme.txt");

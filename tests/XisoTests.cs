@@ -13,7 +13,7 @@ using Xunit;
 public class XisoTests : IClassFixture<XboxStandIn>
 {
     /// <summary>Exactly 40 characters, the whole title field of the certificate.</summary>
-    private const string Title = "Round Trip: The Xbox Commander Test Game";
+    internal const string Title = "Round Trip: The Xbox Commander Test Game";
     private const int Region = 1 | 4;
     private readonly XboxStandIn standIn;
 
@@ -26,7 +26,7 @@ public class XisoTests : IClassFixture<XboxStandIn>
     /// A game folder: default.xbe with a certificate, files of 0 bytes, under one sector, several
     /// sectors and over the 64 KB copy buffer, nested folders and an empty folder.
     /// </summary>
-    private static string NewGameFolder()
+    internal static string NewGameFolder()
     {
         string folder = XboxStandIn.NewFolder();
         byte[] xbe = Bytes(8192, 1);
@@ -56,7 +56,7 @@ public class XisoTests : IClassFixture<XboxStandIn>
         return bytes;
     }
 
-    private static string NewImage(string source)
+    internal static string NewImage(string source)
     {
         string iso = Path.Combine(XboxStandIn.NewFolder(), "game.iso");
         new XisoCreateClass().CreateXiso(iso, source);

@@ -2802,7 +2802,7 @@ namespace XboxCommander
             form.QuestionTitle = "Name of folder";
             form.Title = "Extract to";
             FileInfo file = new FileInfo(_selectedItem.Tag.ToString());
-            if (gameFolder == "")
+            if (string.IsNullOrEmpty(gameFolder))
             {
                 form.Input = file.Name.Substring(0, file.Name.Length - file.Extension.Length);
             }
@@ -2877,7 +2877,7 @@ namespace XboxCommander
             form.QuestionTitle = "Name of folder";
             form.Title = "Extract to";
             FileInfo file = new FileInfo(_selectedItem.Tag.ToString());
-            if (gameFolder == "")
+            if (string.IsNullOrEmpty(gameFolder))
             {
                 form.Input = file.Name.Substring(0, file.Name.Length - file.Extension.Length);
             }
