@@ -21,9 +21,19 @@ public class Form1Tests
         return typeof(Form1).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, arguments);
     }
 
+    private static FieldInfo FormField(string name)
+    {
+        return typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+    }
+
     private static T Field<T>(Form1 form, string name)
     {
-        return (T)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        return (T)FormField(name).GetValue(form);
+    }
+
+    private static void SetField(Form1 form, string name, object value)
+    {
+        FormField(name).SetValue(form, value);
     }
 
     [Fact]
@@ -97,9 +107,9 @@ public class Form1Tests
     private static string OfferedFolderName(string iso, string getXbe)
     {
         Form1 form = new Form1();
-        typeof(Form1).GetField("settings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new MHSettings { GetXbe = getXbe });
-        typeof(Form1).GetField("_selectedItem", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new ListViewItem { Tag = iso });
-        typeof(Form1).GetField("_destinationPath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, XboxStandIn.NewFolder());
+        SetField(form, "settings", new MHSettings { GetXbe = getXbe });
+        SetField(form, "_selectedItem", new ListViewItem { Tag = iso });
+        SetField(form, "_destinationPath", XboxStandIn.NewFolder());
         string offered = null;
         Timer timer = new Timer { Interval = 50 };
         timer.Tick += delegate

@@ -18,22 +18,6 @@ public class TransferTests : IClassFixture<XboxStandIn>
         this.standIn = standIn;
     }
 
-    private static byte[] Bytes(int length, int seed)
-    {
-        byte[] bytes = new byte[length];
-        new Random(seed).NextBytes(bytes);
-        return bytes;
-    }
-
-    private static void AssertSameTree(string expected, string actual)
-    {
-        Assert.Equal(Directory.GetDirectories(expected, "*", SearchOption.AllDirectories).Length, Directory.GetDirectories(actual, "*", SearchOption.AllDirectories).Length);
-        string[] files = Directory.GetFiles(expected, "*", SearchOption.AllDirectories);
-        Assert.Equal(files.Length, Directory.GetFiles(actual, "*", SearchOption.AllDirectories).Length);
-        foreach (string file in files)
-            Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(actual + file.Substring(expected.Length)));
-    }
-
     private MHXbox ConnectIn(string folder)
     {
         Directory.CreateDirectory(Path.Combine(standIn.Root, "E", folder));
@@ -46,7 +30,7 @@ public class TransferTests : IClassFixture<XboxStandIn>
     public void UploadAFile()
     {
         string local = Path.Combine(XboxStandIn.NewFolder(), "game.bin");
-        File.WriteAllBytes(local, Bytes(200000, 1));
+        File.WriteAllBytes(local, XisoTests.Bytes(200000, 1));
         MHXbox xbox = ConnectIn("FileUpload");
         ManualResetEvent finished = new ManualResetEvent(false);
         long lastPosition = 0;
@@ -67,8 +51,8 @@ public class TransferTests : IClassFixture<XboxStandIn>
         string local = Path.Combine(XboxStandIn.NewFolder(), "Game");
         Directory.CreateDirectory(Path.Combine(local, "media", "sounds"));
         Directory.CreateDirectory(Path.Combine(local, "empty"));
-        File.WriteAllBytes(Path.Combine(local, "default.xbe"), Bytes(150000, 2));
-        File.WriteAllBytes(Path.Combine(local, "media", "a.wav"), Bytes(10, 3));
+        File.WriteAllBytes(Path.Combine(local, "default.xbe"), XisoTests.Bytes(150000, 2));
+        File.WriteAllBytes(Path.Combine(local, "media", "a.wav"), XisoTests.Bytes(10, 3));
         File.WriteAllBytes(Path.Combine(local, "media", "sounds", "b.wav"), new byte[0]);
         MHXbox xbox = ConnectIn("FolderUpload");
         ManualResetEvent finished = new ManualResetEvent(false);
@@ -80,7 +64,7 @@ public class TransferTests : IClassFixture<XboxStandIn>
 
         Assert.True(finished.WaitOne(10000));
         Assert.Equal((7, 7), (lastItem, itemCount));
-        AssertSameTree(local, Path.Combine(standIn.Root, "E", "FolderUpload", "Game"));
+        XisoTests.AssertSameTree(local, Path.Combine(standIn.Root, "E", "FolderUpload", "Game"));
         Assert.Equal("/E/FolderUpload/", xbox.CurrentDirectory);
     }
 
@@ -89,8 +73,8 @@ public class TransferTests : IClassFixture<XboxStandIn>
     {
         string local = Path.Combine(XboxStandIn.NewFolder(), "Big");
         Directory.CreateDirectory(local);
-        File.WriteAllBytes(Path.Combine(local, "a.bin"), Bytes(20000000, 4));
-        File.WriteAllBytes(Path.Combine(local, "b.bin"), Bytes(10, 5));
+        File.WriteAllBytes(Path.Combine(local, "a.bin"), XisoTests.Bytes(20000000, 4));
+        File.WriteAllBytes(Path.Combine(local, "b.bin"), XisoTests.Bytes(10, 5));
         MHXbox xbox = ConnectIn("AbortedUpload");
         ManualResetEvent aborted = new ManualResetEvent(false);
         bool finished = false;
@@ -114,8 +98,8 @@ public class TransferTests : IClassFixture<XboxStandIn>
     {
         string remote = Path.Combine(standIn.Root, "E", "Download", "Saves");
         Directory.CreateDirectory(Path.Combine(remote, "slot1"));
-        File.WriteAllBytes(Path.Combine(remote, "profile.dat"), Bytes(300000, 6));
-        File.WriteAllBytes(Path.Combine(remote, "slot1", "save.dat"), Bytes(77, 7));
+        File.WriteAllBytes(Path.Combine(remote, "profile.dat"), XisoTests.Bytes(300000, 6));
+        File.WriteAllBytes(Path.Combine(remote, "slot1", "save.dat"), XisoTests.Bytes(77, 7));
         MHXbox xbox = ConnectIn("Download");
         string local = XboxStandIn.NewFolder();
         long lastPosition = 0;
@@ -126,7 +110,7 @@ public class TransferTests : IClassFixture<XboxStandIn>
         Assert.Equal(File.ReadAllBytes(Path.Combine(remote, "profile.dat")), File.ReadAllBytes(Path.Combine(local, "profile.dat")));
 
         xbox.DownloadDirectory("/E/Download/Saves", local);
-        AssertSameTree(remote, Path.Combine(local, "Saves"));
+        XisoTests.AssertSameTree(remote, Path.Combine(local, "Saves"));
         Assert.Equal("/E/Download/", xbox.CurrentDirectory);
     }
 }

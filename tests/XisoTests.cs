@@ -49,7 +49,7 @@ public class XisoTests : IClassFixture<XboxStandIn>
         return folder;
     }
 
-    private static byte[] Bytes(int count, int seed)
+    internal static byte[] Bytes(int count, int seed)
     {
         byte[] bytes = new byte[count];
         new Random(seed).NextBytes(bytes);
@@ -71,7 +71,7 @@ public class XisoTests : IClassFixture<XboxStandIn>
             .Select(p => p.Substring(folder.Length + 1)).OrderBy(p => p, StringComparer.Ordinal).ToList();
     }
 
-    private static void AssertSameTree(string expected, string actual)
+    internal static void AssertSameTree(string expected, string actual)
     {
         Assert.Equal(Tree(expected), Tree(actual));
         foreach (string file in Directory.GetFiles(expected, "*", SearchOption.AllDirectories))

@@ -106,29 +106,12 @@ namespace XboxCommander
 			}
 		}
 
-		/// <summary>
-		/// A ProgressBar holds ints, so sizes beyond int.MaxValue are scaled down. Maximum is set
-		/// before Value, and Value is kept within 0..Maximum, since a Value outside throws.
-		/// </summary>
-		private static void SetProgress(ProgressBar bar, long position, long total)
-		{
-			if(total < 0)
-				total = 0;
-			while(total > int.MaxValue)
-			{
-				total >>= 1;
-				position >>= 1;
-			}
-			bar.Maximum = (int)total;
-			bar.Value = (int)Math.Max(0, Math.Min(position, total));
-		}
-
 		public delegate void OnStartProcessOfItem(int currentItem, int totalItems);
 		public void OnStartProcessOfItemMethod(int currentItem, int totalItems)
 		{
 			lblCurrentItem.Text = currentItem.ToString();
 			lblTotalNrOfItems.Text = totalItems.ToString();
-			SetProgress(pbrTotalProcess, currentItem, totalItems);
+			ProgressBars.Set(pbrTotalProcess, currentItem, totalItems);
 			// A new item starts with an empty file bar.
 			pbrCurrentFile.Value = 0;
 		}
@@ -146,7 +129,7 @@ namespace XboxCommander
 		public void OnDownloadingFileMethod(string fileName, long position, long total)
 		{
 			lblCurrentFile.Text = fileName;
-			SetProgress(pbrCurrentFile, position, total);
+			ProgressBars.Set(pbrCurrentFile, position, total);
 		}
 		public void thread_OnDownloadingFile(string fileName, long position, long total)
 		{

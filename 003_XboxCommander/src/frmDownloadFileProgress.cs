@@ -83,28 +83,11 @@ namespace XboxCommander
 				thread_OnFinished();
 		}
 
-		/// <summary>
-		/// A ProgressBar holds ints, so sizes beyond int.MaxValue are scaled down. Maximum is set
-		/// before Value, and Value is kept within 0..Maximum, since a Value outside throws.
-		/// </summary>
-		private static void SetProgress(ProgressBar bar, long position, long total)
-		{
-			if(total < 0)
-				total = 0;
-			while(total > int.MaxValue)
-			{
-				total >>= 1;
-				position >>= 1;
-			}
-			bar.Maximum = (int)total;
-			bar.Value = (int)Math.Max(0, Math.Min(position, total));
-		}
-
 		public delegate void OnDownloadingFile(string fileName, long position, long total);
 		public void OnDownloadingFileMethod(string fileName, long position, long total)
 		{
 			lblCurrentFile.Text = fileName;
-			SetProgress(pbrCurrentFile, position, total);
+			ProgressBars.Set(pbrCurrentFile, position, total);
 		}
 		public void thread_OnDownloadingFile(string fileName, long position, long total)
 		{

@@ -49,28 +49,11 @@ namespace XboxCommander
 			return this.ShowDialog();
 		}
 
-		/// <summary>
-		/// A ProgressBar holds ints, so sizes beyond int.MaxValue are scaled down. Maximum is set
-		/// before Value, and Value is kept within 0..Maximum, since a Value outside throws.
-		/// </summary>
-		private static void SetProgress(ProgressBar bar, long position, long total)
-		{
-			if(total < 0)
-				total = 0;
-			while(total > int.MaxValue)
-			{
-				total >>= 1;
-				position >>= 1;
-			}
-			bar.Maximum = (int)total;
-			bar.Value = (int)Math.Max(0, Math.Min(position, total));
-		}
-
 		public delegate void OnWritingFile(string fileName, long position, long total);
 		public void OnWritingFileMethod(string fileName, long position, long total)
 		{
 			lblCurrentFile.Text = fileName;
-			SetProgress(pbrCurrentFile, position, total);
+			ProgressBars.Set(pbrCurrentFile, position, total);
 		}
 		/// <summary>
 		/// Upload events arrive on the worker thread, so control updates are marshalled to the UI
