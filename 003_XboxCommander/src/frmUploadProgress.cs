@@ -1,6 +1,4 @@
 using System;
-using System.Drawing;
-using System.ComponentModel;
 using System.Windows.Forms;
 using MHXboxLib;
 
@@ -10,28 +8,12 @@ namespace XboxCommander
 	/// Shows the progress of a single file upload. There is no Cancel button, because
 	/// MHFileUploadThread cannot abort; the form closes itself when the upload ends.
 	/// </summary>
-	public class frmUploadProgress : System.Windows.Forms.Form
+	public class frmUploadProgress : frmFileProgress
 	{
-		/// <summary>
-		/// Set true just before the form closes itself. While it is false, FormClosing cancels any
-		/// close.
-		/// </summary>
-		private bool closing;
 		private MHFileUploadThread uploadThread;
-		private System.Windows.Forms.GroupBox groupBox1;
-		private System.Windows.Forms.ProgressBar pbrCurrentFile;
-		private System.Windows.Forms.Label lblCurrentFile;
-		/// <summary>
-		/// Required designer variable.
-		/// </summary>
-		private System.ComponentModel.Container components = null;
 
-		public frmUploadProgress()
+		public frmUploadProgress() : base("Upload file")
 		{
-			InitializeComponent();
-			// The worker's events are marshalled through this label, so its window must exist
-			// even when the worker ends before the dialog is shown.
-			IntPtr handle = lblCurrentFile.Handle;
 		}
 
 		/// <summary>
@@ -40,7 +22,7 @@ namespace XboxCommander
 		/// </summary>
 		public DialogResult UploadFile(string path, MHXbox uploadTo)
 		{
-			lblCurrentFile.Text = System.IO.Path.GetFileName(path);
+			ShowFileName(System.IO.Path.GetFileName(path));
 			uploadThread = new MHFileUploadThread();
 			uploadThread.OnWritingFile += new MHXboxLib.WritingFile(this.thread_OnWritingFile);
 			uploadThread.OnFinished += new Finished(this.thread_OnFinished);
@@ -48,128 +30,5 @@ namespace XboxCommander
 
 			return this.ShowDialog();
 		}
-
-		public delegate void OnWritingFile(string fileName, long position, long total);
-		public void OnWritingFileMethod(string fileName, long position, long total)
-		{
-			lblCurrentFile.Text = fileName;
-			ProgressBars.Set(pbrCurrentFile, position, total);
-		}
-		/// <summary>
-		/// Upload events arrive on the worker thread, so control updates are marshalled to the UI
-		/// thread.
-		/// </summary>
-		public void thread_OnWritingFile(string fileName, long position, long total)
-		{
-			if(lblCurrentFile.InvokeRequired)
-			{
-				lblCurrentFile.Invoke(new OnWritingFile(OnWritingFileMethod), new object[] {fileName, position, total});
-			}
-			else
-				OnWritingFileMethod(fileName, position, total);
-		}
-
-		public delegate void OnFinished();
-		public void OnFinishedMethod()
-		{
-			pbrCurrentFile.Value = pbrCurrentFile.Maximum;
-			MessageBoxEx.Show(this, "Finished", "Finished",  MessageBoxButtons.OK, MessageBoxIcon.Information);
-			this.closing = true;
-			this.Close();
-		}
-		public void thread_OnFinished()
-		{
-			if(lblCurrentFile.InvokeRequired)
-			{
-				lblCurrentFile.Invoke(new OnFinished(OnFinishedMethod), new object[] {});
-			}
-			else
-				OnFinishedMethod();
-		}
-
-		/// <summary>
-		/// Cancels every close, including the title-bar button, until an end handler sets
-		/// closing.
-		/// </summary>
-		private void frmUploadProgress_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
-		{
-			if(!this.closing)
-			{
-				e.Cancel = true;
-			}
-		}
-
-		/// <summary>
-		/// Clean up any resources being used.
-		/// </summary>
-		protected override void Dispose(bool disposing)
-		{
-			if(disposing)
-			{
-				if(components != null)
-				{
-					components.Dispose();
-				}
-			}
-			base.Dispose(disposing);
-		}
-
-		#region Windows Form Designer generated code
-		/// <summary>
-		/// Required method for Designer support - do not modify
-		/// the contents of this method with the code editor.
-		/// </summary>
-		private void InitializeComponent()
-		{
-			this.groupBox1 = new System.Windows.Forms.GroupBox();
-			this.pbrCurrentFile = new System.Windows.Forms.ProgressBar();
-			this.lblCurrentFile = new System.Windows.Forms.Label();
-			this.groupBox1.SuspendLayout();
-			this.SuspendLayout();
-			// 
-			// groupBox1
-			// 
-			this.groupBox1.Controls.Add(this.pbrCurrentFile);
-			this.groupBox1.Controls.Add(this.lblCurrentFile);
-			this.groupBox1.Location = new System.Drawing.Point(12, 12);
-			this.groupBox1.Name = "groupBox1";
-			this.groupBox1.Size = new System.Drawing.Size(488, 88);
-			this.groupBox1.TabIndex = 0;
-			this.groupBox1.TabStop = false;
-			// 
-			// pbrCurrentFile
-			// 
-			this.pbrCurrentFile.Location = new System.Drawing.Point(24, 24);
-			this.pbrCurrentFile.Name = "pbrCurrentFile";
-			this.pbrCurrentFile.Size = new System.Drawing.Size(448, 16);
-			this.pbrCurrentFile.TabIndex = 1;
-			// 
-			// lblCurrentFile
-			// 
-			this.lblCurrentFile.Location = new System.Drawing.Point(24, 48);
-			this.lblCurrentFile.Name = "lblCurrentFile";
-			this.lblCurrentFile.Size = new System.Drawing.Size(448, 23);
-			this.lblCurrentFile.TabIndex = 2;
-			this.lblCurrentFile.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-			// 
-			// frmUploadProgress
-			// 
-			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-			this.ClientSize = new System.Drawing.Size(512, 112);
-			this.Controls.Add(this.groupBox1);
-			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
-			this.Name = "frmUploadProgress";
-			this.ShowInTaskbar = false;
-			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-			this.Text = "Upload file";
-			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmUploadProgress_FormClosing);
-			this.groupBox1.ResumeLayout(false);
-			this.ResumeLayout(false);
-
-		}
-		#endregion
 	}
 }
