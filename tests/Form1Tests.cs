@@ -131,6 +131,49 @@ public class Form1Tests
     }
 
     [Fact]
+    public void ARenameOntoATakenNameIsRefusedAndTheRowRenamesLater()
+    {
+        string folder = XboxStandIn.NewFolder();
+        File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
+        File.WriteAllText(Path.Combine(folder, "b.txt"), "b");
+        Directory.CreateDirectory(Path.Combine(folder, "dir"));
+        Form1 form = new Form1();
+        ListView view = Field<ListView>(form, "lvwLeft");
+        Call(form, "ReadResourceFile");
+        Call(form, "BuildFileList", folder, view, Field<ImageList>(form, "imglLeft"), "");
+        int row = Array.IndexOf(ItemTexts(view), "a.txt");
+
+        List<string> captions = new List<string>();
+        Timer timer = new Timer { Interval = 50 };
+        timer.Tick += delegate
+        {
+            foreach (Form open in Application.OpenForms)
+            {
+                if (open != form)
+                {
+                    captions.Add(open.Text);
+                    open.Close();
+                    break;
+                }
+            }
+        };
+        timer.Start();
+        foreach (string taken in new[] { "b.txt", "dir" })
+        {
+            LabelEditEventArgs refused = new LabelEditEventArgs(row, taken);
+            Call(form, "lvwLeft_AfterLabelEdit", view, refused);
+            Assert.True(refused.CancelEdit);
+        }
+        timer.Stop();
+        Assert.Equal(new[] { "Error", "Error" }, captions);
+        Assert.Equal("b", File.ReadAllText(Path.Combine(folder, "b.txt")));
+
+        Call(form, "lvwLeft_AfterLabelEdit", view, new LabelEditEventArgs(row, "c.txt"));
+        Assert.Equal("a", File.ReadAllText(Path.Combine(folder, "c.txt")));
+        Assert.False(File.Exists(Path.Combine(folder, "a.txt")));
+    }
+
+    [Fact]
     public void TheShellStandInGivesIcons()
     {
         Icon icon = FileIconGetter.GetSmallIcon("readme.txt");

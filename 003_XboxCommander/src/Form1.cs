@@ -1862,7 +1862,7 @@ namespace XboxCommander
                         if (Directory.Exists(newName))
                         {
                             MessageBoxEx.Show(this, "Folder exists already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            e.CancelEdit = false;
+                            e.CancelEdit = true;
                             return;
                         }
                         Directory.Move(currentDir, newName);
@@ -1872,7 +1872,7 @@ namespace XboxCommander
                         if (rightXboxConnection.DirectoryExists(e.Label.Trim()))
                         {
                             MessageBoxEx.Show(this, "Folder exists already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            e.CancelEdit = false;
+                            e.CancelEdit = true;
                             return;
                         }
                         rightXboxConnection.RenameDirectory(lvwRight.Items[e.Item].Text, e.Label.Trim());
@@ -1883,6 +1883,7 @@ namespace XboxCommander
                 catch
                 {
                     MessageBoxEx.Show(this, "Unable to rename folder.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    e.CancelEdit = true;
                 }
             }
         }
@@ -2060,7 +2061,6 @@ namespace XboxCommander
                 if (sender1 != null)
                 {
                     sender1.Focused = true;
-                    sender1.Selected = true;
                 }
 
                 cmsFolderRight.Show(lvwRight, mousePosition);
@@ -2531,7 +2531,6 @@ namespace XboxCommander
                 if (sender1 != null)
                 {
                     sender1.Focused = true;
-                    sender1.Selected = true;
                 }
 
                 cmsFolderLeft.Show(lvwLeft, mousePosition);
@@ -2658,7 +2657,7 @@ namespace XboxCommander
                         if (Directory.Exists(newName))
                         {
                             MessageBoxEx.Show(this, "Folder exists already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            e.CancelEdit = false;
+                            e.CancelEdit = true;
                             return;
                         }
                         Directory.Move(currentDir, newName);
@@ -2668,7 +2667,7 @@ namespace XboxCommander
                         if (leftXboxConnection.DirectoryExists(e.Label.Trim()))
                         {
                             MessageBoxEx.Show(this, "Folder exists already.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            e.CancelEdit = false;
+                            e.CancelEdit = true;
                             return;
                         }
                         leftXboxConnection.RenameDirectory(lvwLeft.Items[e.Item].Text, e.Label.Trim());
@@ -2679,6 +2678,7 @@ namespace XboxCommander
                 catch
                 {
                     MessageBoxEx.Show(this, "Unable to rename folder.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    e.CancelEdit = true;
                 }
             }
         }
