@@ -111,23 +111,38 @@ public class Form1Tests
         SetField(form, "_selectedItem", new ListViewItem { Tag = iso });
         SetField(form, "_destinationPath", XboxStandIn.NewFolder());
         string offered = null;
+        Timer timer = AnswerDialogs(form, delegate(Form open)
+        {
+            if (open is frmInput input)
+            {
+                offered = input.Input;
+                input.DialogResult = DialogResult.Cancel;
+            }
+        });
+        Call(form, "ExtractIso", "");
+        timer.Stop();
+        return offered;
+    }
+
+    /// <summary>
+    /// While a handler of the form waits in a modal dialog, hands each dialog that opens to answer.
+    /// </summary>
+    private static Timer AnswerDialogs(Form1 form, Action<Form> answer)
+    {
         Timer timer = new Timer { Interval = 50 };
         timer.Tick += delegate
         {
             foreach (Form open in Application.OpenForms)
             {
-                if (open is frmInput input)
+                if (open != form)
                 {
-                    timer.Stop();
-                    offered = input.Input;
-                    input.DialogResult = DialogResult.Cancel;
+                    answer(open);
                     break;
                 }
             }
         };
         timer.Start();
-        Call(form, "ExtractIso", "");
-        return offered;
+        return timer;
     }
 
     [Fact]
@@ -144,20 +159,11 @@ public class Form1Tests
         int row = Array.IndexOf(ItemTexts(view), "a.txt");
 
         List<string> captions = new List<string>();
-        Timer timer = new Timer { Interval = 50 };
-        timer.Tick += delegate
+        Timer timer = AnswerDialogs(form, delegate(Form open)
         {
-            foreach (Form open in Application.OpenForms)
-            {
-                if (open != form)
-                {
-                    captions.Add(open.Text);
-                    open.Close();
-                    break;
-                }
-            }
-        };
-        timer.Start();
+            captions.Add(open.Text);
+            open.Close();
+        });
         foreach (string taken in new[] { "b.txt", "dir" })
         {
             LabelEditEventArgs refused = new LabelEditEventArgs(row, taken);
