@@ -1,6 +1,7 @@
 /*
- * Stand-in for the Windows shell's icon calls (Shell32.dll and kernel32's GetModuleHandle),
- * built as libShell32.so and libkernel32.so beside the program so that Mono finds them.
+ * Stand-in for the Windows shell's icon calls (Shell32.dll, kernel32's GetModuleHandle and
+ * user32's DestroyIcon), built as libShell32.so, libkernel32.so and libuser32.so beside the
+ * program so that Mono finds them.
  * Every icon handle is a new blank 16x16 GDI+ bitmap made through libgdiplus, which is what
  * Mono's Icon.FromHandle takes on this platform.
  */
@@ -8,6 +9,7 @@
 
 typedef void GpBitmap;
 extern int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, unsigned char *scan0, GpBitmap **bitmap);
+extern int GdipDisposeImage(GpBitmap *image);
 
 #define PIXELFORMAT_32BPP_ARGB 0x26200A
 #define SHGFI_ICON 0x100
@@ -54,4 +56,9 @@ void *SHGetFileInfo(const char *path, unsigned int attributes, SHFILEINFO_HEAD *
         return NULL;
     info->hIcon = BlankIcon();
     return info->hIcon != NULL ? (void *)1 : NULL;
+}
+
+int DestroyIcon(void *icon)
+{
+    return icon != NULL && GdipDisposeImage(icon) == 0;
 }

@@ -180,6 +180,56 @@ public class Form1Tests
     }
 
     [Fact]
+    public void ADriveOfATerabyteOrMoreIsShownInTerabytes()
+    {
+        object[] arguments = { 3L << 40, 0.0, "" };
+        typeof(Form1).GetMethod("CalculateDiscSize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new Form1(), arguments);
+        Assert.Equal((3.0, "TB"), ((double)arguments[1], (string)arguments[2]));
+    }
+
+    [Fact]
+    public void AFolderSelectedBesideTheDriveListLeavesConnectOn()
+    {
+        string folder = XboxStandIn.NewFolder();
+        Directory.CreateDirectory(Path.Combine(folder, "Games"));
+        Form1 form = new Form1();
+        ListView view = Field<ListView>(form, "lvwLeft");
+        Call(form, "ReadResourceFile");
+        Field<TextBox>(form, "txtLeftPath").Text = folder;
+        Call(form, "BuildFileList", folder, view, Field<ImageList>(form, "imglLeft"), "");
+        IntPtr handle = view.Handle;
+        view.Items[Array.IndexOf(ItemTexts(view), "Games")].Selected = true;
+
+        Call(form, "SetLeftToolbarButtons");
+        Assert.True(Field<ToolStripItem>(form, "tbtnConnect").Enabled);
+    }
+
+    /// <summary>
+    /// A file downloaded into the left pane after the right one was listed: its type is known only
+    /// from the right pane's list, whose index would show the icon of another type on the left.
+    /// </summary>
+    [Fact]
+    public void AFileAddedToThePaneNotListedLastGetsAnIconOfItsOwnPane()
+    {
+        string left = XboxStandIn.NewFolder(), right = XboxStandIn.NewFolder();
+        File.WriteAllText(Path.Combine(left, "a.txt"), "a");
+        File.WriteAllText(Path.Combine(right, "b.dat"), "b");
+        Form1 form = new Form1();
+        ListView leftView = Field<ListView>(form, "lvwLeft");
+        ImageList leftImages = Field<ImageList>(form, "imglLeft");
+        Call(form, "ReadResourceFile");
+        Call(form, "BuildFileList", left, leftView, leftImages, "");
+        Call(form, "BuildFileList", right, Field<ListView>(form, "lvwRight"), Field<ImageList>(form, "imglRight"), "");
+
+        File.WriteAllText(Path.Combine(left, "b.dat"), "b");
+        Call(form, "AddFileItem", Path.Combine(left, "b.dat"), leftView, leftImages);
+        int text = leftView.Items[Array.IndexOf(ItemTexts(leftView), "a.txt")].ImageIndex;
+        int data = leftView.Items[Array.IndexOf(ItemTexts(leftView), "b.dat")].ImageIndex;
+        Assert.NotEqual(text, data);
+        Assert.InRange(data, 15, leftImages.Images.Count - 1);
+    }
+
+    [Fact]
     public void TheShellStandInGivesIcons()
     {
         Icon icon = FileIconGetter.GetSmallIcon("readme.txt");

@@ -46,6 +46,35 @@ public class TransferTests : IClassFixture<XboxStandIn>
     }
 
     [Fact]
+    public void AFileUploadTheXboxRefusesEndsInAnErrorAndLeavesNoHandler()
+    {
+        string local = Path.Combine(XboxStandIn.NewFolder(), "game.bin");
+        File.WriteAllBytes(local, XisoTests.Bytes(10, 8));
+        MHXbox xbox = ConnectIn("Removed");
+        Directory.Delete(Path.Combine(standIn.Root, "E", "Removed"));
+        ManualResetEvent failed = new ManualResetEvent(false);
+        bool finished = false;
+        MHFileUploadThread upload = new MHFileUploadThread();
+        upload.OnWritingFile += (name, position, total) => { };
+        upload.OnException += () => failed.Set();
+        upload.OnFinished += () => finished = true;
+        upload.UploadFile(local, xbox);
+
+        Assert.True(failed.WaitOne(10000));
+        Assert.False(finished);
+        Assert.Null(xbox.OnWritingFile);
+    }
+
+    [Fact]
+    public void TheFolderUploadShowsAFileOver2GB()
+    {
+        using (frmUploadDirectoryProgress form = new frmUploadDirectoryProgress())
+        {
+            form.OnWritingFileMethod("video.wmv", 3L << 30, 4L << 30);
+        }
+    }
+
+    [Fact]
     public void UploadAFolderWithItsTree()
     {
         string local = Path.Combine(XboxStandIn.NewFolder(), "Game");

@@ -96,7 +96,14 @@ public class XisoTests : IClassFixture<XboxStandIn>
         string currentDirectory = Environment.CurrentDirectory;
         try
         {
+            // An extraction aborted at its first file leaves the next one on the same instance whole.
+            WritingFile abortOnce = (name, position, total) => extract.Abort();
+            extract.OnWritingFile += abortOnce;
+            extract.ExtractIsoToHDD(iso, parent, "Aborted");
+            Assert.True(extract.Aborted);
+            extract.OnWritingFile -= abortOnce;
             extract.ExtractIsoToHDD(iso, parent, "Game");
+            Assert.False(extract.Aborted);
         }
         finally
         {
@@ -118,6 +125,11 @@ public class XisoTests : IClassFixture<XboxStandIn>
         Assert.True(xbox.FTPConnection.Connected);
         xbox.Quit();
         AssertSameTree(source, Path.Combine(standIn.Root, "E", "Game"));
+
+        // The same instance then opens its own connection instead of the closed one.
+        extract.ExtractIsoToXBOX(iso, "/E/", "Game2", "127.0.0.1", standIn.Port, XboxStandIn.User, XboxStandIn.Password);
+        Assert.False(extract.ExceptionRaised);
+        AssertSameTree(source, Path.Combine(standIn.Root, "E", "Game2"));
     }
 
     [Fact]
@@ -146,6 +158,8 @@ public class XisoTests : IClassFixture<XboxStandIn>
         info.xisofilename = file;
         info.getfileiniso();
         Assert.False(info.IsAXboxIso);
+        // The image is closed again, so nothing keeps it from being written or removed.
+        new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
     }
 
     /// <summary>
@@ -183,6 +197,8 @@ public class XisoTests : IClassFixture<XboxStandIn>
                     else
                     {
                         writer.WriteLine("200 OK");
+                        list.Clear();
+                        received.SetLength(0);
                         int count = int.Parse(line.Substring(24));
                         for (int i = 0; i < count; i++)
                             list.Add(reader.ReadLine());
@@ -204,6 +220,8 @@ public class XisoTests : IClassFixture<XboxStandIn>
 
         MHFtp.FTPClient ftp = new MHFtp.FTPClient("127.0.0.1", ((IPEndPoint)controlListener.LocalEndpoint).Port);
         XisoExtractClass extract = new XisoExtractClass();
+        // Twice on the same instance: the second list is the same as the first.
+        extract.ExtractIsoToXBOX(iso, "/E/", "Game", ftp, true);
         extract.ExtractIsoToXBOX(iso, "/E/", "Game", ftp, true);
         ftp.QuitXbox();
         await peer;
@@ -211,7 +229,8 @@ public class XisoTests : IClassFixture<XboxStandIn>
         dataListener.Stop();
 
         Assert.False(extract.ExceptionRaised);
-        Assert.Equal(new[] { "SYST", "TYPE I", "SITE FREEROOTSPACEDISABLE", "SITE BOOST SUPPORTED", "SITE BOOST START UPLOAD " + list.Count }, commands);
+        string[] run = { "SYST", "TYPE I", "SITE FREEROOTSPACEDISABLE", "SITE BOOST SUPPORTED", "SITE BOOST START UPLOAD " + list.Count };
+        Assert.Equal(run.Concat(run), commands);
         // Each "D," entry names the folder the following files go to; each file's bytes follow
         // the previous file's in the order of the list.
         Assert.Equal("D,/E/Game", list[0]);

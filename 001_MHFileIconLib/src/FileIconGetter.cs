@@ -21,6 +21,9 @@ namespace MHFileIconLib
         [DllImport("kernel32")]
         public static extern Int32 GetModuleHandle(string lpModuleName);
 
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
 
         private static void SetNoIcon(ref Icon icon)
         {
@@ -44,7 +47,9 @@ namespace MHFileIconLib
             string dotExt = fileName.Remove(0, slFilePos); // 拡張子文字列作成
             if (dotExt == ".exe")
             {
-                GetSysIcon(2);// exe型ファイル
+                smallIcon = GetSysIcon(2);// exe型ファイル
+                largeIcon = GetSysIcon(2);
+                return;
             }
 
             Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(dotExt);
@@ -105,8 +110,8 @@ namespace MHFileIconLib
                 ExtractIconEx(icInfo[0], System.Convert.ToInt32(icInfo[1]), icData, icDatas, 1);
                 // ExtractIconEx fills one large and one small handle; either may stay zero when
                 // that size is missing, so each falls back to the generic icon on its own.
-                smallIcon = icDatas[0] != IntPtr.Zero ? Icon.FromHandle(icDatas[0]) : GetSysIcon(0);
-                largeIcon = icData[0] != IntPtr.Zero ? Icon.FromHandle(icData[0]) : GetSysIcon(0);
+                smallIcon = icDatas[0] != IntPtr.Zero ? TakeIcon(icDatas[0]) : GetSysIcon(0);
+                largeIcon = icData[0] != IntPtr.Zero ? TakeIcon(icData[0]) : GetSysIcon(0);
             }
             else
             {
@@ -120,17 +125,29 @@ namespace MHFileIconLib
         {
             // Shell32.dll icon 0 is the generic fallback used on every failed lookup.
             IntPtr a = ExtractIcon(GetModuleHandle(String.Empty), "Shell32.dll", icNo);
-            return Icon.FromHandle(a);
+            return TakeIcon(a);
         }
 
         /// <summary>
-        /// Both sizes are always looked up; only the large one is returned.
+        /// An icon that owns a copy of the native icon, whose handle is destroyed here.
+        /// </summary>
+        private static Icon TakeIcon(IntPtr handle)
+        {
+            Icon icon = (Icon)Icon.FromHandle(handle).Clone();
+            DestroyIcon(handle);
+            return icon;
+        }
+
+        /// <summary>
+        /// Both sizes are always looked up; only the large one is returned, and the small one is
+        /// disposed.
         /// </summary>
         public static Icon GetLargeIcon(string filename)
         {
             Icon icon = null;
             Icon largeicon = null;
             GetIconImage(filename, ref largeicon, ref icon);
+            icon.Dispose();
             return largeicon;
         }
 
@@ -139,6 +156,7 @@ namespace MHFileIconLib
             Icon icon = null;
             Icon largeicon = null;
             GetIconImage(filename, ref largeicon, ref icon);
+            largeicon.Dispose();
             return icon;
         }
     }

@@ -504,34 +504,40 @@ namespace MHXboxLib
                     dataSection = new byte[((2 << 15) - 1)];
 
                     FileStream fs = new FileStream(fileEntry.FullName, FileMode.Open, FileAccess.Read);
-
-                    if (OnStartWritingFile != null)
+                    try
                     {
-                        OnStartWritingFile(fileEntry.Name, fileEntry.Size);
-                    }
-
-
-                    while (fs.Position < fs.Length)
-                    {
-                        // On abort the image is left incomplete. CreateXiso still flushes and
-                        // closes it.
-                        if (m_Abort)
+                        if (OnStartWritingFile != null)
                         {
-                            fs.Close();
-                            return;
+                            OnStartWritingFile(fileEntry.Name, fileEntry.Size);
                         }
 
-                        int sz = fs.Read(dataSection, 0, dataSection.Length);
-                        xisofs.Write(dataSection, 0, sz);
 
-
-                        if (OnWritingFile != null)
+                        while (fs.Position < fs.Length)
                         {
-                            OnWritingFile(fileEntry.Name, fs.Position, fs.Length);
-                        }
-                    }
+                            // On abort the image is left incomplete. CreateXiso still flushes and
+                            // closes it.
+                            if (m_Abort)
+                            {
+                                fs.Close();
+                                return;
+                            }
 
-                    fs.Close();
+                            int sz = fs.Read(dataSection, 0, dataSection.Length);
+                            xisofs.Write(dataSection, 0, sz);
+
+
+                            if (OnWritingFile != null)
+                            {
+                                OnWritingFile(fileEntry.Name, fs.Position, fs.Length);
+                            }
+                        }
+
+                    }
+                    finally
+                    {
+                        // Closed as well when writing the image fails.
+                        fs.Close();
+                    }
 
 
                     // if we're not at the sector boundary then seek to the next available sector and set EOF
@@ -647,8 +653,8 @@ namespace MHXboxLib
 
 
         /// <summary>
-        /// A directory is recognised only when Attributes is exactly 0x10. An entry with any other
-        /// bit set alongside is counted as a file.
+        /// A directory is recognised by its 0x10 bit, as in ItemIsDirectory, whatever other bits
+        /// are set alongside.
         /// </summary>
         protected void GetTotalNumberOfFiles(MHXisoFileEntryArray items, ref int nrOfFiles, ref int nrOfDirectories)
         {
@@ -656,7 +662,7 @@ namespace MHXboxLib
             for (int i = 0; i < items.Count; i++)
             {
                 // directory
-                if (items[i].Attributes == 0x0010 )
+                if (ItemIsDirectory(items[i]))
                 {
                     nrOfDirectories++;
                     GetTotalNumberOfFiles(items[i].SubItems, ref nrOfFiles, ref nrOfDirectories);
@@ -703,52 +709,56 @@ namespace MHXboxLib
 
 
 
-            // find out what items we have to add.. need to then put them into a nice array that can be easier
-            // sorted
-            CreateItemsArray(new DirectoryInfo(path), items);
-
-
-
-            if (OnStartCreationOfXISO != null)
+            try
             {
-                OnStartCreationOfXISO(_totalSize);
-            }
+                // find out what items we have to add.. need to then put them into a nice array that can be easier
+                // sorted
+                CreateItemsArray(new DirectoryInfo(path), items);
 
-            if (OnStartProcessItem != null)
+
+
+                if (OnStartCreationOfXISO != null)
+                {
+                    OnStartCreationOfXISO(_totalSize);
+                }
+
+                if (OnStartProcessItem != null)
+                {
+                    GetTotalNumberOfFiles(items, ref m_nrOfFiles, ref m_nrOfDirectories);
+                    // An empty source folder has no first item, so its size is 0.
+                    OnStartProcessItem(1, m_nrOfFiles + m_nrOfDirectories, items.Count > 0 ? items[0].Size : 0);
+                }
+
+
+
+                // The root table size goes into the header. The tables themselves are sized again
+                // inside ProcessItems.
+                Int64 rootDirectorySize = GetDirectorySize(items);
+
+
+
+                Int64 NextAvailableSector = WriteHeader(rootDirectorySize);
+
+
+                xisofs.Seek(NextAvailableSector * 2048, SeekOrigin.Begin);
+
+
+                // Reset to 0 so that the first item reported from ProcessItems is number 1.
+                currentItemNr = 0;
+
+
+                // Go Create the ISO..
+                ProcessItems(items, ref NextAvailableSector);
+            }
+            finally
             {
-                GetTotalNumberOfFiles(items, ref m_nrOfFiles, ref m_nrOfDirectories);
-                // If the source folder is empty, items[0] throws ArgumentOutOfRangeException
-                // whenever a handler is attached.
-                OnStartProcessItem(1, m_nrOfFiles + m_nrOfDirectories, items[0].Size);
+                // Let this all know to the files are done being written
+                xisoWriter.Flush();
+                // Also after a failure, so that the output file is released. Closing the writer
+                // also closes xisofs, so the next Close has no effect.
+                xisoWriter.Close();
+                xisofs.Close();
             }
-
-
-
-            // The root table size goes into the header. The tables themselves are sized again
-            // inside ProcessItems.
-            Int64 rootDirectorySize = GetDirectorySize(items);
-
-
-
-            Int64 NextAvailableSector = WriteHeader(rootDirectorySize);
-
-
-            xisofs.Seek(NextAvailableSector * 2048, SeekOrigin.Begin);
-
-
-            // Reset to 0 so that the first item reported from ProcessItems is number 1.
-            currentItemNr = 0;
-
-
-            // Go Create the ISO..
-            ProcessItems(items, ref NextAvailableSector);
-
-
-            // Let this all know to the files are done being written
-            xisoWriter.Flush();
-            // Closing the writer also closes xisofs, so the next Close has no effect.
-            xisoWriter.Close();
-            xisofs.Close();
 
 
         }

@@ -160,7 +160,9 @@ namespace MHXboxLib
             hdd = false;
 
             // This overload opens its own connection with the given login and closes it when
-            // extraction ends.
+            // extraction ends; a connection or boost mode given to an earlier call is not used.
+            m_ExternalFTPConnection = false;
+            _boostMode = false;
             extractiso(XISOFile, XBOXDirectory, GameDirectory, IP, Port, UserName, Password);
         }
 
@@ -176,8 +178,7 @@ namespace MHXboxLib
         /// <param name="boostMode">True if using X3011 xboxboostenabled boostmode</param> 
         public void ExtractIsoToXBOX(string XISOFile, string XBOXDirectory, string GameDirectory, MHFtp.FTPClient ftp, bool boostMode)
         {
-            // _boostMode is assigned only here. The other entry points keep whatever value the
-            // field already holds.
+            // Boost mode needs the caller's connection, so the other overload turns it off.
             _boostMode = boostMode;
 
             this.ftp = ftp;
@@ -206,6 +207,11 @@ namespace MHXboxLib
         /// <param name="pass"></param>
         public void extractiso(string xisofile, string xboxdir, string gamedir, string IP, int port, string user, string pass)
         {
+            // Each extraction starts afresh, whatever an earlier one on this instance left.
+            m_Abort = false;
+            m_ExceptionRaised = false;
+            currentItemNr = 0;
+            FileDirlist.Clear();
 
             // infoClass supplies the Nbdir and Nbfiles totals used in every progress event.
             infoClass = new XisoInfoClass();
@@ -256,6 +262,7 @@ namespace MHXboxLib
                 if (!(name.Equals(HEADERDATA)))
                 {
                     Console.WriteLine("Error file doesnt appear to be a xbox iso image");
+                    xisoReader.Close();
                     return;
                 }
 
@@ -290,6 +297,7 @@ namespace MHXboxLib
                 if (!(name.Equals(HEADERDATA)))
                 {
                     Console.WriteLine("Error possible corruption?");
+                    xisoReader.Close();
                     return;
                 }
                 buff2 = null;
@@ -412,17 +420,18 @@ namespace MHXboxLib
                     }
                     finally
                     {
+                        // The boost data socket is always this class's own.
+                        if (client != null)
+                        {
+                            client.Close();
+                            client = null;
+                        }
+
+                        stream = null;
+
                         // Only a connection opened here is shut down.
                         if (!m_ExternalFTPConnection)
                         {
-                            if (client != null)
-                            {
-                                client.Close();
-                                client = null;
-                            }
-
-                            stream = null;
-
                             if (ftp != null)
                             {
                                 ftp.QuitXbox();

@@ -40,8 +40,6 @@ public class XisoInfoClass
 
     public bool FileIsAXboxFile(string path)
     {
-        // Opens a stream that this method only closes on the valid-signature path; a failed read
-        // or seek leaves it open until the object is collected.
         xisofs = new FileStream(path, FileMode.Open, FileAccess.Read);
         xisoReader = new StreamReader(xisofs);
 
@@ -53,6 +51,7 @@ public class XisoInfoClass
         {
             Console.WriteLine("Exception: {0}", ex.ToString());
             Console.WriteLine("Can't read xISO! It is most probably corrupted!");
+            xisoReader.Close();
             return false;
         }
 
@@ -76,6 +75,7 @@ public class XisoInfoClass
             return true;
         }
 
+        xisoReader.Close();
         return false;
     }
 
@@ -86,70 +86,78 @@ public class XisoInfoClass
 
         try
         {
-            xisoReader.BaseStream.Seek(0L, SeekOrigin.End);
-        }
-        catch (Exception ex)
-        {
-            Console.WriteLine("Exception: {0}", ex.ToString());
-            Console.WriteLine("Can't read xISO! It is most probably corrupted!");
-            return;
-        }
-
-        xisoReader.BaseStream.Seek(65536L, SeekOrigin.Begin);
-        var header = new byte[20];
-        if (xisoReader.BaseStream.Read(header, 0, header.Length) != 0)
-        {
-            string signature = Encoding.ASCII.GetString(header, 0, 20);
-            header = null;
-            if (!signature.Equals("MICROSOFT*XBOX*MEDIA"))
+            try
             {
+                xisoReader.BaseStream.Seek(0L, SeekOrigin.End);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Exception: {0}", ex.ToString());
+                Console.WriteLine("Can't read xISO! It is most probably corrupted!");
+                return;
+            }
+
+            xisoReader.BaseStream.Seek(65536L, SeekOrigin.Begin);
+            var header = new byte[20];
+            if (xisoReader.BaseStream.Read(header, 0, header.Length) != 0)
+            {
+                string signature = Encoding.ASCII.GetString(header, 0, 20);
+                header = null;
+                if (!signature.Equals("MICROSOFT*XBOX*MEDIA"))
+                {
+                    IsAXboxIso = false;
+                    return;
+                }
+
+                var buffer = new byte[4];
+                int bytesRead = xisoReader.BaseStream.Read(buffer, 0, 4);
+                // Root directory sector, little-endian; it is multiplied by 2048 to get the table's
+                // byte offset.
+                long rootSector = (buffer[3] << 24) + (buffer[2] << 16) + (buffer[1] << 8) + buffer[0];
+                buffer = new byte[4];
+                // This second little-endian word is read to move the position and is not used.
+                bytesRead = xisoReader.BaseStream.Read(buffer, 0, 4);
+                xisoReader.BaseStream.Seek(8L, SeekOrigin.Current);
+                // Skipping 8 then 1992 bytes lands on the copy of the signature that closes the
+                // descriptor, 2028 bytes after the first one ends.
+                xisoReader.BaseStream.Seek(1992L, SeekOrigin.Current);
+                buffer = new byte[20];
+                bytesRead = xisoReader.BaseStream.Read(buffer, 0, buffer.Length);
+                signature = Encoding.ASCII.GetString(buffer, 0, buffer.Length);
+                if (!signature.Equals("MICROSOFT*XBOX*MEDIA"))
+                {
+                    Console.WriteLine("Error possible corruption");
+                    return;
+                }
+
+                buffer = null;
+                signature = null;
+                // Fresh set per walk so offsets from an earlier image can't stop this one early.
+                visitedEntries = new HashSet<long>();
+                countfileiniso(rootSector * 2048, rootSector);
+                visitedEntries = null;
+            }
+            else
+            {
+                // The file ends before the descriptor, so it holds no image.
                 IsAXboxIso = false;
-                return;
             }
 
-            var buffer = new byte[4];
-            int bytesRead = xisoReader.BaseStream.Read(buffer, 0, 4);
-            // Root directory sector, little-endian; it is multiplied by 2048 to get the table's
-            // byte offset.
-            long rootSector = (buffer[3] << 24) + (buffer[2] << 16) + (buffer[1] << 8) + buffer[0];
-            buffer = new byte[4];
-            // This second little-endian word is read to move the position and is not used.
-            bytesRead = xisoReader.BaseStream.Read(buffer, 0, 4);
-            xisoReader.BaseStream.Seek(8L, SeekOrigin.Current);
-            // Skipping 8 then 1992 bytes lands on the copy of the signature that closes the
-            // descriptor, 2028 bytes after the first one ends.
-            xisoReader.BaseStream.Seek(1992L, SeekOrigin.Current);
-            buffer = new byte[20];
-            bytesRead = xisoReader.BaseStream.Read(buffer, 0, buffer.Length);
-            signature = Encoding.ASCII.GetString(buffer, 0, buffer.Length);
-            if (!signature.Equals("MICROSOFT*XBOX*MEDIA"))
-            {
-                Console.WriteLine("Error possible corruption");
-                return;
-            }
-
-            buffer = null;
-            signature = null;
-            // Fresh set per walk so offsets from an earlier image can't stop this one early.
-            visitedEntries = new HashSet<long>();
-            countfileiniso(rootSector * 2048, rootSector);
-            visitedEntries = null;
+            // Despite the name this holds kilobytes, while isosize holds whole megabytes: a
+            // 7,340,032-byte file gives 7168 and 7.
+            isosizebytes = xisofs.Length / 1024;
+            isosize = xisofs.Length;
+            isosize = (isosize >>= 20);
         }
-        else
+        finally
         {
-            // The file ends before the descriptor, so it holds no image.
-            IsAXboxIso = false;
+            // Every way out, a rejected or damaged image and an exception included, closes the
+            // file.
+            xisoReader.Close();
+            xisofs.Close();
+            xisoReader = null;
+            xisofs = null;
         }
-
-        // Despite the name this holds kilobytes, while isosize holds whole megabytes: a
-        // 7,340,032-byte file gives 7168 and 7.
-        isosizebytes = xisofs.Length / 1024;
-        isosize = xisofs.Length;
-        isosize = (isosize >>= 20);
-        xisoReader.Close();
-        xisofs.Close();
-        xisoReader = null;
-        xisofs = null;
         GC.Collect();
     }
 

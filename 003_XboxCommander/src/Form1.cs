@@ -56,6 +56,10 @@ namespace XboxCommander
         private ContextMenu cmnuRightXbox;
         private MainMenu mainMenu1;
         private Hashtable fileTypes = new Hashtable();
+        /// <summary>
+        /// The image list whose indices fileTypes holds: that of the pane listed last.
+        /// </summary>
+        private ImageList fileTypesImageList;
 
         MHXbox leftXboxConnection = new MHXbox();
         MHXbox rightXboxConnection = new MHXbox();
@@ -937,9 +941,10 @@ namespace XboxCommander
                 if (File.Exists(Functions.FullSettingsFilePath))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(MHSettings));
-                    Stream stream = new FileStream(Functions.FullSettingsFilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                    settings = (MHSettings)serializer.Deserialize(stream);
-                    stream.Close();
+                    using (Stream stream = new FileStream(Functions.FullSettingsFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        settings = (MHSettings)serializer.Deserialize(stream);
+                    }
                 }
                 else
                 {
@@ -948,10 +953,11 @@ namespace XboxCommander
 
                 if (File.Exists(Functions.FullFtpSettingsFilePath))
                 {
-                    Stream stream = new FileStream(Functions.FullFtpSettingsFilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                    IFormatter formatter = new BinaryFormatter();
-                    xboxSettings = (List<XboxFTPSetting>)formatter.Deserialize(stream);
-                    stream.Close();
+                    using (Stream stream = new FileStream(Functions.FullFtpSettingsFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        IFormatter formatter = new BinaryFormatter();
+                        xboxSettings = (List<XboxFTPSetting>)formatter.Deserialize(stream);
+                    }
 
                     foreach (XboxFTPSetting setting in xboxSettings)
                     {
@@ -967,9 +973,11 @@ namespace XboxCommander
             }
             catch
             {
-                File.Delete(Functions.FullSettingsFilePath);
+                // The settings are read first, so while they are unset it was their file that
+                // failed; otherwise it was the connection list, and the settings stay.
+                File.Delete(settings == null ? Functions.FullSettingsFilePath : Functions.FullFtpSettingsFilePath);
 
-                settings = new MHSettings();
+                settings = settings ?? new MHSettings();
                 xboxSettings = new List<XboxFTPSetting>();
             }
         }
@@ -997,14 +1005,14 @@ namespace XboxCommander
 
         private void CalculateDiscSize(Int64 size, out double outSize, out string sizeIndicator)
         {
-            string[] sizeType = new string[] { "B", "KB", "MB", "GB" };
+            string[] sizeType = new string[] { "B", "KB", "MB", "GB", "TB" };
 
             double sizeCopy = Convert.ToDouble(size);
             int typeIndex = 0;
             double division = 1024;
 
             // Calculate the correct division
-            while (sizeCopy > division)
+            while (sizeCopy > division && typeIndex < sizeType.Length - 1)
             {
                 sizeCopy /= division;
                 typeIndex++;
@@ -1021,6 +1029,7 @@ namespace XboxCommander
             ListViewItem item = null;
             images.Images.Clear();
             fileTypes.Clear();
+            fileTypesImageList = images;
 
             //
             // Add the default images again!
@@ -1074,6 +1083,9 @@ namespace XboxCommander
                             break;
                         case DriveType.Network:
                             item.ImageIndex = 3;
+                            // A disconnected network drive has no sizes to show.
+                            if (!drive.IsReady)
+                                break;
                             CalculateDiscSize(drive.TotalSize, out tempSize, out sizeIndicator);
                             item.SubItems.Add(tempSize.ToString() + " " + sizeIndicator);
                             CalculateDiscSize(drive.AvailableFreeSpace, out tempSize, out sizeIndicator);
@@ -1161,6 +1173,7 @@ namespace XboxCommander
                             Win32.SHGetFileInfo(file.FullName, 0, ref fileInfo, (uint)Marshal.SizeOf(fileInfo), Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                             Icon fileIcon = Icon.FromHandle(fileInfo.hIcon);
                             Bitmap icon = fileIcon.ToBitmap();
+                            Win32.DestroyIcon(fileInfo.hIcon);
                             images.Images.Add(icon);
                             if (extension != ".exe" && extension != ".lnk")
                             {
@@ -1393,7 +1406,7 @@ namespace XboxCommander
                     }
                     else
                     {
-                        tbtnConnect.Enabled = false;
+                        tbtnConnect.Enabled = true;
                         tbtnCreate.Enabled = false;
                     }
                 }
@@ -1527,6 +1540,7 @@ namespace XboxCommander
             ListViewItem item = null;
             images.Images.Clear();
             fileTypes.Clear();
+            fileTypesImageList = images;
 
             //
             // Restore the default images!
@@ -3124,6 +3138,13 @@ namespace XboxCommander
             }
             item.Tag = file.FullName;
 
+            // A file added to the other pane starts the table again on that pane's image list.
+            if (images != fileTypesImageList)
+            {
+                fileTypes.Clear();
+                fileTypesImageList = images;
+            }
+
             if (extension != ".exe" && fileTypes.ContainsKey(extension))
             {
                 item.ImageIndex = (int)fileTypes[extension];
@@ -3133,6 +3154,7 @@ namespace XboxCommander
                 Win32.SHGetFileInfo(file.FullName, 0, ref fileInfo, (uint)Marshal.SizeOf(fileInfo), Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON);
                 Icon fileIcon = Icon.FromHandle(fileInfo.hIcon);
                 images.Images.Add(fileIcon);
+                Win32.DestroyIcon(fileInfo.hIcon);
                 if (extension != ".exe" && extension != ".lnk")
                 {
                     fileTypes.Add(extension, images.Images.Count - 1);

@@ -15,6 +15,8 @@ namespace XboxCommander
 
         public Finished OnAborted = null;
 
+        public Finished OnException = null;
+
         private String fileName;
 
         private MHXbox uploadTo;
@@ -34,7 +36,17 @@ namespace XboxCommander
             // arrive on the worker thread.
             uploadTo.OnWritingFile += OnWritingFile;
 
-            uploadTo.UploadFile(fileName);
+            try
+            {
+                uploadTo.UploadFile(fileName);
+            }
+            catch (Exception)
+            {
+                uploadTo.OnWritingFile -= OnWritingFile;
+                if (OnException != null)
+                    OnException();
+                return;
+            }
             // Detached so that a later upload on the same MHXbox does not report to this
             // viewer.
             uploadTo.OnWritingFile -= OnWritingFile;

@@ -17,6 +17,8 @@ namespace XboxCommander
 
         public Finished OnAborted = null;
 
+        public Finished OnException = null;
+
         private String[] files;
 
         private MHXbox uploadTo;
@@ -38,7 +40,22 @@ namespace XboxCommander
             uploadTo.OnWritingFile += OnWritingFile;
             uploadTo.OnStartProcessItem += OnStartProcessOfItem;
 
-            uploadTo.UploadFiles(files);
+            try
+            {
+                uploadTo.UploadFiles(files);
+            }
+            catch (Exception)
+            {
+                uploadTo.OnWritingFile -= OnWritingFile;
+                uploadTo.OnStartProcessItem -= OnStartProcessOfItem;
+                if (OnException != null)
+                    OnException();
+                return;
+            }
+            // Detached so that a later upload on the same MHXbox does not report to this
+            // viewer.
+            uploadTo.OnWritingFile -= OnWritingFile;
+            uploadTo.OnStartProcessItem -= OnStartProcessOfItem;
             
             // Raised on the worker thread, only after UploadFiles returns normally.
             if (OnFinished != null)

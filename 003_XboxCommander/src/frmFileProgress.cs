@@ -73,14 +73,11 @@ namespace XboxCommander
 				OnFinishedMethod();
 		}
 
-		/// <summary>
-		/// Only the download fails this way; MHFileUploadThread has no error path.
-		/// </summary>
 		public delegate void OnException();
 		public void OnExceptionMethod()
 		{
 			pbrCurrentFile.Value = 0;
-			MessageBoxEx.Show(this, "An error occured during the download.", "Error",  MessageBoxButtons.OK, MessageBoxIcon.Error);
+			MessageBoxEx.Show(this, "An error occured during the transfer.", "Error",  MessageBoxButtons.OK, MessageBoxIcon.Error);
 			this.closing = true;
 			this.Close();
 		}

@@ -125,9 +125,8 @@ namespace XboxCommander
 		public void OnWritingFileMethod(string filename, long position, long total)
 		{
 			lblCurrentFile.Text = filename;
-			// Maximum before Value, for the same range rule.
-			pbrCurrentFile.Maximum = (int)total;
-			pbrCurrentFile.Value = (int) position;
+			// Sizes beyond the int range are scaled down to fit the bar.
+			ProgressBars.Set(pbrCurrentFile, position, total);
 		}
 		public void thread_OnWritingFile(string fileName, long position, long total)
 		{

@@ -26,6 +26,7 @@ namespace XboxCommander
 			uploadThread = new MHFileUploadThread();
 			uploadThread.OnWritingFile += new MHXboxLib.WritingFile(this.thread_OnWritingFile);
 			uploadThread.OnFinished += new Finished(this.thread_OnFinished);
+			uploadThread.OnException += new Finished(this.thread_OnException);
 			uploadThread.UploadFile(path, uploadTo);
 
 			return this.ShowDialog();

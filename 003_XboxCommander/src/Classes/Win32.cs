@@ -16,7 +16,7 @@ namespace XboxCommander.Classes
     }
 
     /// <summary>
-    /// The shell call that gives a file's icon.
+    /// The shell call that gives a file's icon, and the call that destroys that icon's handle.
     /// </summary>
     public class Win32
     {
@@ -25,5 +25,8 @@ namespace XboxCommander.Classes
 
         [DllImport("Shell32.dll", CharSet = CharSet.Auto)]
         public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbSizeFileInfo, uint uFlags);
+
+        [DllImport("user32.dll")]
+        public static extern bool DestroyIcon(IntPtr hIcon);
     }
 }
