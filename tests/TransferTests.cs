@@ -51,7 +51,8 @@ public class TransferTests : IClassFixture<XboxStandIn>
         string local = Path.Combine(XboxStandIn.NewFolder(), "game.bin");
         File.WriteAllBytes(local, XisoTests.Bytes(10, 8));
         MHXbox xbox = ConnectIn("Removed");
-        Directory.Delete(Path.Combine(standIn.Root, "E", "Removed"));
+        // Through the Xbox, so the stand-in has left the folder before it goes.
+        xbox.DeleteDirectory("/E/Removed", 0, 0);
         ManualResetEvent failed = new ManualResetEvent(false);
         bool finished = false;
         MHFileUploadThread upload = new MHFileUploadThread();
