@@ -910,23 +910,23 @@ namespace XboxCommander
             tlbRight.ImageList = imglButtons;
 
             imglButtons.Images.Add((Icon)resourceManager.GetObject("Connect"));
-            tlbLeft.Items[0].ImageIndex = imglButtons.Images.Count - 1;
-            tlbRight.Items[0].ImageIndex = imglButtons.Images.Count - 1;
+            tlbLeft.Items[Constants.BUTTONINDEX_CONNECT].ImageIndex = imglButtons.Images.Count - 1;
+            tlbRight.Items[Constants.BUTTONINDEX_CONNECT].ImageIndex = imglButtons.Images.Count - 1;
             imglButtons.Images.Add((Icon)resourceManager.GetObject("Disconnect"));
-            tlbLeft.Items[1].ImageIndex = imglButtons.Images.Count - 1;
-            tlbRight.Items[1].ImageIndex = imglButtons.Images.Count - 1;
+            tlbLeft.Items[Constants.BUTTONINDEX_DISCONNECT].ImageIndex = imglButtons.Images.Count - 1;
+            tlbRight.Items[Constants.BUTTONINDEX_DISCONNECT].ImageIndex = imglButtons.Images.Count - 1;
             imglButtons.Images.Add((Icon)resourceManager.GetObject("ExtractIso"));
-            tlbLeft.Items[2].ImageIndex = imglButtons.Images.Count - 1;
-            tlbRight.Items[2].ImageIndex = imglButtons.Images.Count - 1;
+            tlbLeft.Items[Constants.BUTTONINDEX_EXTRACT].ImageIndex = imglButtons.Images.Count - 1;
+            tlbRight.Items[Constants.BUTTONINDEX_EXTRACT].ImageIndex = imglButtons.Images.Count - 1;
             imglButtons.Images.Add((Icon)resourceManager.GetObject("CreateIso"));
-            tlbLeft.Items[3].ImageIndex = imglButtons.Images.Count - 1;
-            tlbRight.Items[3].ImageIndex = imglButtons.Images.Count - 1;
+            tlbLeft.Items[Constants.BUTTONINDEX_CREATE].ImageIndex = imglButtons.Images.Count - 1;
+            tlbRight.Items[Constants.BUTTONINDEX_CREATE].ImageIndex = imglButtons.Images.Count - 1;
             imglButtons.Images.Add((Icon)resourceManager.GetObject("Upload"));
-            tlbLeft.Items[4].ImageIndex = imglButtons.Images.Count - 1;
-            tlbRight.Items[4].ImageIndex = imglButtons.Images.Count - 1;
+            tlbLeft.Items[Constants.BUTTONINDEX_UPLOAD].ImageIndex = imglButtons.Images.Count - 1;
+            tlbRight.Items[Constants.BUTTONINDEX_UPLOAD].ImageIndex = imglButtons.Images.Count - 1;
             imglButtons.Images.Add((Icon)resourceManager.GetObject("Download"));
-            tlbLeft.Items[5].ImageIndex = imglButtons.Images.Count - 1;
-            tlbRight.Items[5].ImageIndex = imglButtons.Images.Count - 1;
+            tlbLeft.Items[Constants.BUTTONINDEX_DOWNLOAD].ImageIndex = imglButtons.Images.Count - 1;
+            tlbRight.Items[Constants.BUTTONINDEX_DOWNLOAD].ImageIndex = imglButtons.Images.Count - 1;
         }
 
         private void InitSettings()
@@ -1137,7 +1137,7 @@ namespace XboxCommander
                     {
                         item = new ListViewItem(dir.Name);
                         item.Tag = dir.FullName;
-                        item.ImageIndex = 11;
+                        item.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                         item.SubItems.Add("");
                         if (dir.FullName == lastSelectedPath)
                         {
@@ -1378,7 +1378,7 @@ namespace XboxCommander
             {
                 //
                 // Download from xbox
-                if (!BrowsingLocalLeft() && BrowsingLocalRight() && item.ImageIndex != 11)
+                if (!BrowsingLocalLeft() && BrowsingLocalRight() && item.ImageIndex != Constants.IMAGEINDEX_FOLDER)
                 {
                     tbtnDownload.Enabled = true;
                 }
@@ -1390,7 +1390,7 @@ namespace XboxCommander
                 }
             }
 
-            if (item != null && item.ImageIndex == 11 && BrowsingLocalRight() == true)
+            if (item != null && item.ImageIndex == Constants.IMAGEINDEX_FOLDER && BrowsingLocalRight() == true)
             {
                 if (BrowsingLocalLeft() == false)
                 {
@@ -1479,7 +1479,7 @@ namespace XboxCommander
             {
                 //
                 // Download from right xbox
-                if (BrowsingLocalLeft() && !BrowsingLocalRight() && item.ImageIndex != 11)
+                if (BrowsingLocalLeft() && !BrowsingLocalRight() && item.ImageIndex != Constants.IMAGEINDEX_FOLDER)
                 {
                     tbtnRightDownload.Enabled = true;
                 }
@@ -1491,7 +1491,7 @@ namespace XboxCommander
                 }
             }
 
-            if (item != null && item.ImageIndex == 11 && BrowsingLocalLeft() == true)
+            if (item != null && item.ImageIndex == Constants.IMAGEINDEX_FOLDER && BrowsingLocalLeft() == true)
             {
                 if (BrowsingLocalRight() == false)
                 {
@@ -1558,7 +1558,7 @@ namespace XboxCommander
                 {
                     item = new ListViewItem(subDirectory.Name);
                     item.Tag = subDirectory.Path + "/";
-                    item.ImageIndex = 11;
+                    item.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                     item.SubItems.Add("");
                     if (subDirectory.Path == lastSelectedPath)
                     {
@@ -1623,7 +1623,7 @@ namespace XboxCommander
                 {
                     item = new ListViewItem(subDirectory.Name);
                     item.Tag = subDirectory.Path;
-                    item.ImageIndex = 11;
+                    item.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                     item.SubItems.Add("");
                     if (subDirectory.Path == lastSelectedPath)
                     {
@@ -2010,7 +2010,7 @@ namespace XboxCommander
                     }
                 }
 
-                if (sender1 != null && sender1.ImageIndex == 11)
+                if (sender1 != null && sender1.ImageIndex == Constants.IMAGEINDEX_FOLDER)
                 {
                     renameRightMenuItem.Visible = true;
                     deleteRightMenuItem.Visible = true;
@@ -2149,8 +2149,8 @@ namespace XboxCommander
             BuildRightXboxList();
             BuildXboxFileList(leftXboxConnection, "", lvwLeft, imglLeft, lastSelectedPathLeft);
             txtLeftPath.Text = leftXboxConnection.CurrentDirectory;
-            tlbLeft.Items[0].Enabled = false;
-            tlbLeft.Items[1].Enabled = true;
+            tlbLeft.Items[Constants.BUTTONINDEX_CONNECT].Enabled = false;
+            tlbLeft.Items[Constants.BUTTONINDEX_DISCONNECT].Enabled = true;
         }
 
         protected void menuLeftXbox_Click(object sender, EventArgs e)
@@ -2189,8 +2189,8 @@ namespace XboxCommander
 
             BuildXboxFileList(rightXboxConnection, "/", lvwRight, imglRight, lastSelectedPathRight);
             txtRightPath.Text = rightXboxConnection.CurrentDirectory;
-            tlbRight.Items[0].Enabled = false;
-            tlbRight.Items[1].Enabled = true;
+            tlbRight.Items[Constants.BUTTONINDEX_CONNECT].Enabled = false;
+            tlbRight.Items[Constants.BUTTONINDEX_DISCONNECT].Enabled = true;
 
             SetLeftToolbarButtons();
             SetRightToolbarButtons();
@@ -2354,8 +2354,8 @@ namespace XboxCommander
                 lvwRight.Items.Clear();
                 this.RightPath = "";
                 rightSelectedIP = -1;
-                tlbRight.Items[0].Enabled = true;
-                tlbRight.Items[1].Enabled = false;
+                tlbRight.Items[Constants.BUTTONINDEX_CONNECT].Enabled = true;
+                tlbRight.Items[Constants.BUTTONINDEX_DISCONNECT].Enabled = false;
                 BuildFileList("", lvwRight, imglRight, "");
                 lblStatusRight.Text = "Browsing local";
                 lvwRight.EndUpdate();
@@ -2479,7 +2479,7 @@ namespace XboxCommander
                     }
                 }
 
-                if (sender1 != null && sender1.ImageIndex == 11)
+                if (sender1 != null && sender1.ImageIndex == Constants.IMAGEINDEX_FOLDER)
                 {
                     renameLeftMenuItem.Visible = true;
                     deleteLeftMenuItem.Visible = true;
@@ -2628,8 +2628,8 @@ namespace XboxCommander
                 lvwLeft.Items.Clear();
                 leftSelectedIP = -1;
                 this.LeftPath = "";
-                tlbLeft.Items[0].Enabled = true;
-                tlbLeft.Items[1].Enabled = false;
+                tlbLeft.Items[Constants.BUTTONINDEX_CONNECT].Enabled = true;
+                tlbLeft.Items[Constants.BUTTONINDEX_DISCONNECT].Enabled = false;
                 BuildFileList("", lvwLeft, imglLeft, "");
                 lblStatusLeft.Text = "Browsing local";
 
@@ -2979,7 +2979,7 @@ namespace XboxCommander
 
         private void tbtnUpload_Click(object sender, EventArgs e)
         {
-            if (lvwLeft.SelectedItems[0].ImageIndex == 11)
+            if (lvwLeft.SelectedItems[0].ImageIndex == Constants.IMAGEINDEX_FOLDER)
             {
                 string newDir = "";
                 if (rightXboxConnection.CurrentDirectory.EndsWith("/"))
@@ -3003,7 +3003,7 @@ namespace XboxCommander
                 form.UploadDirectory(lvwLeft.SelectedItems[0].Tag.ToString(), rightXboxConnection);
                 ListViewItem item = new ListViewItem(lvwLeft.SelectedItems[0].Text);
                 item.Tag = newDir;
-                item.ImageIndex = 11;
+                item.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                 lvwRight.Items.Add(item);
             }
             else
@@ -3045,7 +3045,7 @@ namespace XboxCommander
 
         private void tbtnRightUpload_Click(object sender, EventArgs e)
         {
-            if (lvwRight.SelectedItems[0].ImageIndex == 11)
+            if (lvwRight.SelectedItems[0].ImageIndex == Constants.IMAGEINDEX_FOLDER)
             {
                 string newDir = "";
                 if (leftXboxConnection.CurrentDirectory.EndsWith("/"))
@@ -3069,7 +3069,7 @@ namespace XboxCommander
                 form.UploadDirectory(lvwRight.SelectedItems[0].Tag.ToString(), leftXboxConnection);
                 ListViewItem item = new ListViewItem(lvwRight.SelectedItems[0].Text);
                 item.Tag = newDir;
-                item.ImageIndex = 11;
+                item.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                 lvwLeft.Items.Add(item);
             }
             else
@@ -3115,7 +3115,7 @@ namespace XboxCommander
             DirectoryInfo dir = new DirectoryInfo(path);
             item = new ListViewItem(dir.Name);
             item.Tag = dir.FullName;
-            item.ImageIndex = 11;
+            item.ImageIndex = Constants.IMAGEINDEX_FOLDER;
             item.SubItems.Add("");
 
             viewToAddTo.Items.Add(item);
@@ -3199,7 +3199,7 @@ namespace XboxCommander
                 MessageBoxEx.Show(this, "Error downloading file.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            if (lvwLeft.SelectedItems[0].ImageIndex == 11)
+            if (lvwLeft.SelectedItems[0].ImageIndex == Constants.IMAGEINDEX_FOLDER)
             {
                 try
                 {
@@ -3289,7 +3289,7 @@ namespace XboxCommander
             }
             try
             {
-                if (lvwRight.SelectedItems[0].ImageIndex == 11)
+                if (lvwRight.SelectedItems[0].ImageIndex == Constants.IMAGEINDEX_FOLDER)
                 {
                     try
                     {
@@ -3408,7 +3408,7 @@ namespace XboxCommander
                         ListViewItem newFolder = new ListViewItem();
                         newFolder.Text = form.Input.Trim();
                         newFolder.Tag = Path + form.Input.Trim();
-                        newFolder.ImageIndex = 11;
+                        newFolder.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                         newFolder.Selected = true;
                         list.Items.Add(newFolder);
                     }
@@ -3433,7 +3433,7 @@ namespace XboxCommander
                             ListViewItem newFolder = new ListViewItem();
                             newFolder.Text = form.Input.Trim();
                             newFolder.Tag = Path + "\\" + form.Input.Trim();
-                            newFolder.ImageIndex = 11;
+                            newFolder.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                             newFolder.Selected = true;
                             list.Items.Add(newFolder);
                         }
@@ -3461,7 +3461,7 @@ namespace XboxCommander
 
         private void DeleteItem(ListView view, string path)
         {
-            if (_selectedItem.ImageIndex == 11)
+            if (_selectedItem.ImageIndex == Constants.IMAGEINDEX_FOLDER)
             {
                 if (MessageBoxEx.Show(this, "Are you sure you want to delete the folder and all it's sub folders?", "Delete", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
@@ -3591,7 +3591,7 @@ namespace XboxCommander
 
         private void uploadRightMenuItem_Click(object sender, EventArgs e)
         {
-            if (lvwRight.SelectedItems[0].ImageIndex == 11)
+            if (lvwRight.SelectedItems[0].ImageIndex == Constants.IMAGEINDEX_FOLDER)
             {
                 string newDir = "";
                 if (leftXboxConnection.CurrentDirectory.EndsWith("/"))
@@ -3615,7 +3615,7 @@ namespace XboxCommander
                 form.UploadDirectory(lvwRight.SelectedItems[0].Tag.ToString(), leftXboxConnection);
                 ListViewItem item = new ListViewItem(lvwRight.SelectedItems[0].Text);
                 item.Tag = newDir;
-                item.ImageIndex = 11;
+                item.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                 lvwLeft.Items.Add(item);
             }
             else
@@ -3716,7 +3716,7 @@ namespace XboxCommander
 
         private void uploadLeftMenuItem_Click(object sender, EventArgs e)
         {
-            if (lvwLeft.SelectedItems[0].ImageIndex == 11)
+            if (lvwLeft.SelectedItems[0].ImageIndex == Constants.IMAGEINDEX_FOLDER)
             {
                 string newDir = "";
                 if (rightXboxConnection.CurrentDirectory.EndsWith("/"))
@@ -3740,7 +3740,7 @@ namespace XboxCommander
                 form.UploadDirectory(lvwLeft.SelectedItems[0].Tag.ToString(), rightXboxConnection);
                 ListViewItem item = new ListViewItem(lvwLeft.SelectedItems[0].Text);
                 item.Tag = newDir;
-                item.ImageIndex = 11;
+                item.ImageIndex = Constants.IMAGEINDEX_FOLDER;
                 lvwRight.Items.Add(item);
             }
             else
