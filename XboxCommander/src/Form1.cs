@@ -260,7 +260,7 @@ namespace XboxCommander
             this.lvwLeft.UseCompatibleStateImageBehavior = false;
             this.lvwLeft.View = System.Windows.Forms.View.Details;
             this.lvwLeft.AfterLabelEdit += new System.Windows.Forms.LabelEditEventHandler(this.lvwLeft_AfterLabelEdit);
-            this.lvwLeft.SelectedIndexChanged += new System.EventHandler(this.listView1_SelectedIndexChanged);
+            this.lvwLeft.SelectedIndexChanged += new System.EventHandler(this.lvwLeft_SelectedIndexChanged);
             this.lvwLeft.DoubleClick += new System.EventHandler(this.lvwLeft_DoubleClick);
             this.lvwLeft.Leave += new System.EventHandler(this.lvwLeft_Leave);
             this.lvwLeft.MouseDown += new System.Windows.Forms.MouseEventHandler(this.lvwLeft_MouseDown);
@@ -858,7 +858,7 @@ namespace XboxCommander
 
         #endregion
 
-        private void listView1_SelectedIndexChanged(object sender, EventArgs e)
+        private void lvwLeft_SelectedIndexChanged(object sender, EventArgs e)
         {
             
             SetLeftToolbarButtons();
@@ -1925,13 +1925,13 @@ namespace XboxCommander
                 deleteRightMenuItem.Enabled = true;
                 downloadRightMenuItem.Enabled = true;
 
-                ListViewItem sender1 = lvwRight.GetItemAt(mousePosition.X, mousePosition.Y);
+                ListViewItem clickedItem = lvwRight.GetItemAt(mousePosition.X, mousePosition.Y);
                 if (RightPath != "")
                 {
                     newFolderRightMenuItem.Visible = true;
                 }
 
-                if (sender1 != null && sender1.Text.ToLower().EndsWith(".iso"))
+                if (clickedItem != null && clickedItem.Text.ToLower().EndsWith(".iso"))
                 {
                     //
                     // Local files
@@ -1977,7 +1977,7 @@ namespace XboxCommander
                     }
                 }
 
-                if (sender1 != null && sender1.ImageIndex > 14)
+                if (clickedItem != null && clickedItem.ImageIndex > 14)
                 {
                     deleteRightMenuItem.Visible = true;
                     renameRightMenuItem.Visible = true;
@@ -2010,7 +2010,7 @@ namespace XboxCommander
                     }
                 }
 
-                if (sender1 != null && sender1.ImageIndex == Constants.IMAGEINDEX_FOLDER)
+                if (clickedItem != null && clickedItem.ImageIndex == Constants.IMAGEINDEX_FOLDER)
                 {
                     renameRightMenuItem.Visible = true;
                     deleteRightMenuItem.Visible = true;
@@ -2035,7 +2035,7 @@ namespace XboxCommander
                     {
                         uploadRightMenuItem.Visible = true;
                         uploadRightMenuItem.Enabled = false;
-                        if (LeftPath.Length != 0 && LeftPath != sender1.Tag.ToString())
+                        if (LeftPath.Length != 0 && LeftPath != clickedItem.Tag.ToString())
                         {
                             createXISORightMenuItem.Visible = true;
                         }
@@ -2061,7 +2061,7 @@ namespace XboxCommander
                     }
                 }
 
-                _selectedItem = sender1;
+                _selectedItem = clickedItem;
 
                 _destinationPath = LeftPath;
                 destinationXboxSettings = GetXboxFTPSetting(leftSelectedIP);
@@ -2072,9 +2072,9 @@ namespace XboxCommander
                 
                 //
                 // Select the item
-                if (sender1 != null)
+                if (clickedItem != null)
                 {
-                    sender1.Focused = true;
+                    clickedItem.Focused = true;
                 }
 
                 cmsFolderRight.Show(lvwRight, mousePosition);
@@ -2394,13 +2394,13 @@ namespace XboxCommander
                 deleteLeftMenuItem.Enabled = true;
                 downloadLeftMenuItem.Enabled = true;
 
-                ListViewItem sender1 = lvwLeft.GetItemAt(mousePosition.X, mousePosition.Y);
+                ListViewItem clickedItem = lvwLeft.GetItemAt(mousePosition.X, mousePosition.Y);
                 if (LeftPath != "")
                 {
                     newFolderLeftMenuItem.Visible = true;
                 }
 
-                if (sender1 != null && sender1.Text.ToLower().EndsWith(".iso"))
+                if (clickedItem != null && clickedItem.Text.ToLower().EndsWith(".iso"))
                 {
                     //
                     // Local files
@@ -2446,7 +2446,7 @@ namespace XboxCommander
                     }
                 }
 
-                if (sender1 != null && sender1.ImageIndex > 14)
+                if (clickedItem != null && clickedItem.ImageIndex > 14)
                 {
                     deleteLeftMenuItem.Visible = true;
                     renameLeftMenuItem.Visible = true;
@@ -2479,7 +2479,7 @@ namespace XboxCommander
                     }
                 }
 
-                if (sender1 != null && sender1.ImageIndex == Constants.IMAGEINDEX_FOLDER)
+                if (clickedItem != null && clickedItem.ImageIndex == Constants.IMAGEINDEX_FOLDER)
                 {
                     renameLeftMenuItem.Visible = true;
                     deleteLeftMenuItem.Visible = true;
@@ -2504,7 +2504,7 @@ namespace XboxCommander
                     {
                         uploadLeftMenuItem.Visible = true;
                         uploadLeftMenuItem.Enabled = false;
-                        if (RightPath.Length != 0 && RightPath != sender1.Tag.ToString())
+                        if (RightPath.Length != 0 && RightPath != clickedItem.Tag.ToString())
                         {
                             createXISOLeftMenuItem.Visible = true;
                         }
@@ -2530,7 +2530,7 @@ namespace XboxCommander
                     }
                 }
 
-                _selectedItem = sender1;
+                _selectedItem = clickedItem;
 
                 _destinationPath = RightPath;
 
@@ -2542,9 +2542,9 @@ namespace XboxCommander
 
                 //
                 // Select the item
-                if (sender1 != null)
+                if (clickedItem != null)
                 {
-                    sender1.Focused = true;
+                    clickedItem.Focused = true;
                 }
 
                 cmsFolderLeft.Show(lvwLeft, mousePosition);
@@ -2731,8 +2731,7 @@ namespace XboxCommander
             form.Input = _selectedItem.Text + ".iso";
             if (form.ShowDialog() == DialogResult.OK)
             {
-                string filename = "";
-                filename = form.Input;
+                string filename = form.Input;
                 if (filename.Length == 0)
                 {
                     return;
@@ -3028,16 +3027,16 @@ namespace XboxCommander
                 time = time.Substring(0, time.Length - 3);
                 item.SubItems.Add(time);
 
-                string timeAndPath;
+                string remotePath;
                 if (rightXboxConnection.CurrentDirectory.EndsWith("/"))
                 {
-                    timeAndPath = rightXboxConnection.CurrentDirectory + lvwLeft.SelectedItems[0].Text;
+                    remotePath = rightXboxConnection.CurrentDirectory + lvwLeft.SelectedItems[0].Text;
                 }
                 else
                 {
-                    timeAndPath = rightXboxConnection.CurrentDirectory + "/" + lvwLeft.SelectedItems[0].Text;
+                    remotePath = rightXboxConnection.CurrentDirectory + "/" + lvwLeft.SelectedItems[0].Text;
                 }
-                item.Tag = timeAndPath;
+                item.Tag = remotePath;
 
                 lvwRight.Items.Add(item);
             }
@@ -3094,16 +3093,16 @@ namespace XboxCommander
                 time = time.Substring(0, time.Length - 3);
                 item.SubItems.Add(time);
 
-                string timeAndPath;
+                string remotePath;
                 if (leftXboxConnection.CurrentDirectory.EndsWith("/"))
                 {
-                    timeAndPath = leftXboxConnection.CurrentDirectory + lvwRight.SelectedItems[0].Text;
+                    remotePath = leftXboxConnection.CurrentDirectory + lvwRight.SelectedItems[0].Text;
                 }
                 else
                 {
-                    timeAndPath = leftXboxConnection.CurrentDirectory + "/" + lvwRight.SelectedItems[0].Text;
+                    remotePath = leftXboxConnection.CurrentDirectory + "/" + lvwRight.SelectedItems[0].Text;
                 }
-                item.Tag = timeAndPath;
+                item.Tag = remotePath;
 
                 lvwLeft.Items.Add(item);
             }
@@ -3640,16 +3639,16 @@ namespace XboxCommander
                 time = time.Substring(0, time.Length - 3);
                 item.SubItems.Add(time);
 
-                string timeAndPath;
+                string remotePath;
                 if (leftXboxConnection.CurrentDirectory.EndsWith("/"))
                 {
-                    timeAndPath = leftXboxConnection.CurrentDirectory + lvwRight.SelectedItems[0].Text;
+                    remotePath = leftXboxConnection.CurrentDirectory + lvwRight.SelectedItems[0].Text;
                 }
                 else
                 {
-                    timeAndPath = leftXboxConnection.CurrentDirectory + "/" + lvwRight.SelectedItems[0].Text;
+                    remotePath = leftXboxConnection.CurrentDirectory + "/" + lvwRight.SelectedItems[0].Text;
                 }
-                item.Tag = timeAndPath;
+                item.Tag = remotePath;
                 lvwLeft.Items.Add(item);
             }
 
@@ -3766,16 +3765,16 @@ namespace XboxCommander
                 time = time.Substring(0, time.Length - 3);
                 item.SubItems.Add(time);
 
-                string timeAndPath;
+                string remotePath;
                 if (rightXboxConnection.CurrentDirectory.EndsWith("/"))
                 {
-                    timeAndPath = rightXboxConnection.CurrentDirectory + lvwLeft.SelectedItems[0].Text;
+                    remotePath = rightXboxConnection.CurrentDirectory + lvwLeft.SelectedItems[0].Text;
                 }
                 else
                 {
-                    timeAndPath = rightXboxConnection.CurrentDirectory + "/" + lvwLeft.SelectedItems[0].Text;
+                    remotePath = rightXboxConnection.CurrentDirectory + "/" + lvwLeft.SelectedItems[0].Text;
                 }
-                item.Tag = timeAndPath;
+                item.Tag = remotePath;
                 lvwRight.Items.Add(item);
             }
 
