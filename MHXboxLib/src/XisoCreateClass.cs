@@ -26,8 +26,8 @@ namespace MHXboxLib
         private const Int32 HEADEROFF = 65536;
         private const Int32 BUFFERSIZE = 262144;
         /// <summary>
-        /// Sector 0x108 is 264, and 264 * 2048 = 0x84000. WriteHeader seeks to that offset and
-        /// returns 264, so all three must stay in step.
+        /// Sector 0x108 is 264, at byte 264 * 2048 = 0x84000. WriteHeader seeks there and returns
+        /// this sector.
         /// </summary>
         private const Int64 ROOTSECTOR = 0x108;
 
@@ -132,13 +132,9 @@ namespace MHXboxLib
             for (int i = 0; i < directory.Count; i++)
             {
 
-                string name;
-
                 MHXisoFileEntry file = directory[i];
 
-                name = file.Name;
-
-                recordSize = 14 + name.Length;
+                recordSize = 14 + file.Name.Length;
 
 
                 // A record that does not fit in what is left of the current sector starts at the
@@ -280,10 +276,9 @@ namespace MHXboxLib
 
             // seek to past iso contents.. this is done only to keep things alignment correct.
             // This will be the same offset that we seek to and start making entries later anyway.
-            xisofs.Seek(0x84000, SeekOrigin.Begin);
+            xisofs.Seek(ROOTSECTOR * 2048, SeekOrigin.Begin);
 
-            // This is the root sector, ROOTSECTOR, and matches the 0x84000 seek above.
-            return 264;
+            return (int)ROOTSECTOR;
         }
 
 
@@ -319,14 +314,14 @@ namespace MHXboxLib
         /// Writes one directory table and, recursively, everything below it. The first pass gives
         /// each record its padded RecordSize and RNode. The second pass reserves the table sectors,
         /// filled with 0xFF, at the current position. For each item it then appends the data at the
-        /// end of the file and goes back to position c to write the 14-byte record plus name.
+        /// end of the file and goes back to recordOffset to write the 14-byte record plus name.
         /// </summary>
         protected void ProcessItems(MHXisoFileEntryArray directoryList, ref long nextAvailableSector)
         {
 
             long curDirEntryOffset;
 
-            long c;
+            long recordOffset;
 
             long recordSize;
 
@@ -353,11 +348,7 @@ namespace MHXboxLib
 
                 MHXisoFileEntry fileEntry = directoryList[i];
 
-                string sName;
-                sName = fileEntry.Name;
-
-
-                recordSize = 14 + sName.Length;
+                recordSize = 14 + fileEntry.Name.Length;
 
 
                 if ((2048 - Mod(curDirEntryOffset, 2048)) < recordSize)
@@ -413,22 +404,23 @@ namespace MHXboxLib
 
 
 
-            // c is where the next record is written. It starts at the first byte of this table.
-            c = xisofs.Position;
+            // recordOffset is where the next record is written. It starts at the first byte of this
+            // table.
+            recordOffset = xisofs.Position;
 
 
-            // This holds a sector count, not bytes: a 33-byte table reserves 1 sector.
-            Int64 bytesToOffsetToNextSector = OffsetToSector(GetDirectorySize(directoryList));
+            // A 33-byte table reserves 1 sector.
+            Int64 tableSectors = OffsetToSector(GetDirectorySize(directoryList));
 
             nextAvailableSector += OffsetToSector(GetDirectorySize(directoryList));
 
             // Unused table bytes and record padding keep this 0xFF fill.
-            dataSection = new byte[bytesToOffsetToNextSector * 2048];
+            dataSection = new byte[tableSectors * 2048];
 
-            for (int i = 0; i < bytesToOffsetToNextSector * 2048; i++)
+            for (int i = 0; i < tableSectors * 2048; i++)
                 dataSection[i] = 0xFF;
 
-            xisofs.Write(dataSection, 0, (int)(bytesToOffsetToNextSector * 2048));
+            xisofs.Write(dataSection, 0, (int)(tableSectors * 2048));
 
 
             xisofs.Seek(nextAvailableSector * 2048, SeekOrigin.Begin);
@@ -477,13 +469,12 @@ namespace MHXboxLib
                 // Convert.ToByte throws OverflowException for a name longer than 255 characters.
                 entry.FileNameLength = Convert.ToByte(fileEntry.Name.Length);
                 entry.Attributes = fileEntry.Attributes;
-                entry.FileName = new byte[fileEntry.Name.Length];
                 // Encoding.ASCII produces one byte per character, so the byte length equals
                 // Name.Length, which is the value used for the record sizes.
                 entry.FileName = Encoding.ASCII.GetBytes(fileEntry.Name);
 
 
-                Console.WriteLine("OffsetDirEntry: " + c);
+                Console.WriteLine("OffsetDirEntry: " + recordOffset);
                 Console.WriteLine("MHXisoEntry.FileName: " + fileEntry.Name);
 
                 currentItemNr++;
@@ -558,7 +549,7 @@ namespace MHXboxLib
 
 
                 //Seek to directory entry
-                xisofs.Seek(c, SeekOrigin.Begin);
+                xisofs.Seek(recordOffset, SeekOrigin.Begin);
 
                 // if we're not at the sector boundary see seek to the next available sector and set EOF
                 if ((2048 - Mod(xisofs.Position, 2048)) < fileEntry.RecordSize)
@@ -570,12 +561,12 @@ namespace MHXboxLib
 
 
                 Console.WriteLine("Writing at : " + xisofs.Position);
-                long posisitionBeforeFilenameLength = xisofs.Position;
+                long positionBeforeRecord = xisofs.Position;
 
 
 
                 //Write data LNode
-                byte[] data = new byte[2];
+                byte[] data;
                 // Record layout: 2 bytes LNode, 2 RNode, 4 sector, 4 size, 1 attributes, 1 name
                 // length, then the name. This gives the 14 + name length used for every size
                 // calculation.
@@ -591,7 +582,6 @@ namespace MHXboxLib
 
 
                 //Write data EntrySector
-                data = new byte[4];
                 data = BitConverter.GetBytes(entry.EntrySector);
                 xisofs.Write(data, 0, 4);
                 Console.WriteLine("EntrySector: " + entry.EntrySector);
@@ -614,7 +604,7 @@ namespace MHXboxLib
                 //Write data FileNameLength
                 data = BitConverter.GetBytes((Int16)entry.FileNameLength);
                 // Writes the first byte of the little-endian Int16, which is the length itself.
-                xisofs.Write(BitConverter.GetBytes((Int16)entry.FileNameLength), 0, 1);
+                xisofs.Write(data, 0, 1);
                 Console.WriteLine("FileNameLength: " + entry.FileNameLength);
 
 
@@ -626,12 +616,12 @@ namespace MHXboxLib
 
 
                 Console.WriteLine("Position: " + xisofs.Position);
-                long directoryEntrySize = xisofs.Position - posisitionBeforeFilenameLength;
-                // c moves by the full padded RecordSize, so the next record starts on a 4-byte
-                // boundary. The skipped bytes keep the 0xFF fill.
-                c = xisofs.Position + (fileEntry.RecordSize - directoryEntrySize);
+                long directoryEntrySize = xisofs.Position - positionBeforeRecord;
+                // recordOffset moves by the full padded RecordSize, so the next record starts on a
+                // 4-byte boundary. The skipped bytes keep the 0xFF fill.
+                recordOffset = xisofs.Position + (fileEntry.RecordSize - directoryEntrySize);
 
-                Console.WriteLine("OffsetDirEntry: " + c);
+                Console.WriteLine("OffsetDirEntry: " + recordOffset);
                 Console.WriteLine("");
 
                 // Goes back to the end of the file, where the next item's data is appended.
