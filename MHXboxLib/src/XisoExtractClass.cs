@@ -252,11 +252,11 @@ namespace MHXboxLib
             xisoReader.BaseStream.Seek(HEADEROFF, System.IO.SeekOrigin.Begin); //on se deplace à position 0x10000
 
             //On vérifie le header next with Data Section----------->>>
-            byte[] buff = new byte[Convert.ToInt32(HEADERSIZE)];
+            byte[] buff = new byte[HEADERSIZE];
             int rd = xisoReader.BaseStream.Read(buff, 0, buff.Length);
             if (rd != 0)
             {
-                string name = Encoding.ASCII.GetString(buff, 0, Convert.ToInt32(HEADERSIZE));
+                string name = Encoding.ASCII.GetString(buff, 0, HEADERSIZE);
                 buff = null;
 
                 if (!(name.Equals(HEADERDATA)))
@@ -267,13 +267,13 @@ namespace MHXboxLib
                 }
 
                 //On se déplace au debut de l'entrée principale du RootEntry--------------->>>
-                byte[] buff2 = new byte[Convert.ToInt32(4)];
+                byte[] buff2 = new byte[4];
                 rd = xisoReader.BaseStream.Read(buff2, 0, 4);
                 // Little-endian 32-bit root sector. The bytes 08 01 00 00 give 264, which puts the
                 // root table at 264 * 2048 = 0x84000.
                 long offset = (buff2[3] << 24) + (buff2[2] << 16) + (buff2[1] << 8) + (buff2[0]);
 
-                buff2 = new byte[Convert.ToInt32(4)];
+                buff2 = new byte[4];
                 rd = xisoReader.BaseStream.Read(buff2, 0, 4);
                 long filesize = (buff2[3] << 24) + (buff2[2] << 16) + (buff2[1] << 8) + (buff2[0]);
 
@@ -289,7 +289,7 @@ namespace MHXboxLib
 
 
                 // Read back 0x20 header used by xbox to check XGD media
-                buff2 = new byte[Convert.ToInt32(HEADERSIZE)];
+                buff2 = new byte[HEADERSIZE];
                 rd = xisoReader.BaseStream.Read(buff2, 0, buff2.Length);
 
                 name = Encoding.ASCII.GetString(buff2, 0, buff2.Length);
@@ -444,7 +444,6 @@ namespace MHXboxLib
             }
 
 
-            long laenge = xisofs.Length;
             xisoReader.Close();
             xisofs.Close();
 
