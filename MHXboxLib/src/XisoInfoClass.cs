@@ -10,7 +10,7 @@ public class XisoInfoClass
 {
     public long isosize;
 
-    public long isosizebytes;
+    public long isosizekb;
 
     public bool IsAXboxIso = true;
 
@@ -143,11 +143,9 @@ public class XisoInfoClass
                 IsAXboxIso = false;
             }
 
-            // Despite the name this holds kilobytes, while isosize holds whole megabytes: a
-            // 7,340,032-byte file gives 7168 and 7.
-            isosizebytes = xisofs.Length / 1024;
-            isosize = xisofs.Length;
-            isosize = (isosize >>= 20);
+            // Kilobytes and whole megabytes: a 7,340,032-byte file gives 7168 and 7.
+            isosizekb = xisofs.Length / 1024;
+            isosize = xisofs.Length >> 20;
         }
         finally
         {
@@ -277,7 +275,7 @@ public class XisoInfoClass
         buffer = new byte[Marshal.SizeOf(certificate)];
         xisoReader.BaseStream.Read(buffer, 0, buffer.Length);
         int certSize = buffer.Length;
-        nint certPtr = Marshal.AllocHGlobal(certSize);
+        IntPtr certPtr = Marshal.AllocHGlobal(certSize);
         Marshal.Copy(buffer, 0, certPtr, certSize);
         // The certificate is copied through unmanaged memory so its fixed layout maps onto the
         // struct fields.

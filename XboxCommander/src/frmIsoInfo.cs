@@ -64,7 +64,7 @@ namespace XboxCommander
 			lblFolders.Text = info.Nbdir.ToString("N0");
 			lblTotalFileSize.Text = info.totfilesize.ToString("N0") + " bytes";
 			// isosize holds whole MB, so a small image shows its kilobytes instead.
-			lblImageSize.Text = info.isosize > 0 ? info.isosize.ToString("N0") + " MB" : info.isosizebytes.ToString("N0") + " KB";
+			lblImageSize.Text = info.isosize > 0 ? info.isosize.ToString("N0") + " MB" : info.isosizekb.ToString("N0") + " KB";
 			lblGameName.Text = info.GameName ?? "";
 			lblRegion.Text = RegionText(info.GameRegion);
 			return this.ShowDialog();
