@@ -34,8 +34,8 @@ namespace MHFileIconLib
 
         private static void GetIconImage(string fileName, ref Icon largeIcon, ref Icon smallIcon)
         {
-            int slFilePos = fileName.LastIndexOf(".");
-            if (slFilePos == -1)
+            int dotPos = fileName.LastIndexOf(".");
+            if (dotPos == -1)
             {
                 SetNoIcon(ref smallIcon);
                 SetNoIcon(ref largeIcon);
@@ -44,7 +44,7 @@ namespace MHFileIconLib
 
             // Remove keeps the dot, so "a.txt" gives ".txt", the form of the HKEY_CLASSES_ROOT key
             // name.
-            string dotExt = fileName.Remove(0, slFilePos); // 拡張子文字列作成
+            string dotExt = fileName.Remove(0, dotPos); // 拡張子文字列作成
             if (dotExt == ".exe")
             {
                 smallIcon = GetSysIcon(2);// exe型ファイル
@@ -99,19 +99,19 @@ namespace MHFileIconLib
 
             string[] icInfo;
             icInfo = icpath.Split(',');
-            IntPtr[] icData = new IntPtr[1];
-            IntPtr[] icDatas = new IntPtr[1];
+            IntPtr[] largeHandles = new IntPtr[1];
+            IntPtr[] smallHandles = new IntPtr[1];
 
 
             if (icInfo.Length >= 2)
             {
                 // Convert.ToInt32 throws on an index part that is not numeric, and any text after
                 // a second comma is ignored.
-                ExtractIconEx(icInfo[0], System.Convert.ToInt32(icInfo[1]), icData, icDatas, 1);
+                ExtractIconEx(icInfo[0], System.Convert.ToInt32(icInfo[1]), largeHandles, smallHandles, 1);
                 // ExtractIconEx fills one large and one small handle; either may stay zero when
                 // that size is missing, so each falls back to the generic icon on its own.
-                smallIcon = icDatas[0] != IntPtr.Zero ? TakeIcon(icDatas[0]) : GetSysIcon(0);
-                largeIcon = icData[0] != IntPtr.Zero ? TakeIcon(icData[0]) : GetSysIcon(0);
+                smallIcon = smallHandles[0] != IntPtr.Zero ? TakeIcon(smallHandles[0]) : GetSysIcon(0);
+                largeIcon = largeHandles[0] != IntPtr.Zero ? TakeIcon(largeHandles[0]) : GetSysIcon(0);
             }
             else
             {
@@ -124,8 +124,7 @@ namespace MHFileIconLib
         private static Icon GetSysIcon(int icNo)
         {
             // Shell32.dll icon 0 is the generic fallback used on every failed lookup.
-            IntPtr a = ExtractIcon(GetModuleHandle(String.Empty), "Shell32.dll", icNo);
-            return TakeIcon(a);
+            return TakeIcon(ExtractIcon(GetModuleHandle(String.Empty), "Shell32.dll", icNo));
         }
 
         /// <summary>
@@ -144,20 +143,20 @@ namespace MHFileIconLib
         /// </summary>
         public static Icon GetLargeIcon(string filename)
         {
-            Icon icon = null;
-            Icon largeicon = null;
-            GetIconImage(filename, ref largeicon, ref icon);
-            icon.Dispose();
-            return largeicon;
+            Icon smallIcon = null;
+            Icon largeIcon = null;
+            GetIconImage(filename, ref largeIcon, ref smallIcon);
+            smallIcon.Dispose();
+            return largeIcon;
         }
 
         public static Icon GetSmallIcon(string filename)
         {
-            Icon icon = null;
-            Icon largeicon = null;
-            GetIconImage(filename, ref largeicon, ref icon);
-            largeicon.Dispose();
-            return icon;
+            Icon smallIcon = null;
+            Icon largeIcon = null;
+            GetIconImage(filename, ref largeIcon, ref smallIcon);
+            largeIcon.Dispose();
+            return smallIcon;
         }
     }
 }
