@@ -412,7 +412,7 @@ namespace MHXboxLib
             // A 33-byte table reserves 1 sector.
             Int64 tableSectors = OffsetToSector(GetDirectorySize(directoryList));
 
-            nextAvailableSector += OffsetToSector(GetDirectorySize(directoryList));
+            nextAvailableSector += tableSectors;
 
             // Unused table bytes and record padding keep this 0xFF fill.
             dataSection = new byte[tableSectors * 2048];
