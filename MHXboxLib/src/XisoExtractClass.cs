@@ -615,7 +615,6 @@ namespace MHXboxLib
 
 
 
-            Int64 nBytesWritten;
             Byte[] buff = new Byte[nBytesRead];
 
             Int64 nBytesLeft = cur.size;
@@ -644,7 +643,6 @@ namespace MHXboxLib
                         if (OnWritingFile != null)
                             OnWritingFile(cur.fname, (long)sendsize, cur.size);
 
-                        nBytesWritten = nBytesRead;
                         nBytesLeft -= nBytesRead;
                         sendsize += nBytesRead;
                         xisoReader.BaseStream.Read(buff, 0, buff.Length);
@@ -659,8 +657,7 @@ namespace MHXboxLib
 
                         xisoReader.BaseStream.Read(buff, 0, (Int32)nBytesLeft);
                         w.Write(buff, 0, (int)nBytesLeft);
-                        nBytesWritten = nBytesLeft;
-                        nBytesLeft = nBytesLeft - nBytesLeft;
+                        nBytesLeft -= nBytesLeft;
 
 
                         sendsize += nBytesLeft;
