@@ -509,7 +509,6 @@ namespace MHXboxLib
                             // closes it.
                             if (m_Abort)
                             {
-                                fs.Close();
                                 return;
                             }
 
@@ -526,7 +525,7 @@ namespace MHXboxLib
                     }
                     finally
                     {
-                        // Closed as well when writing the image fails.
+                        // Closed on every way out: the end, an abort or a failure to write the image.
                         fs.Close();
                     }
 
